@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MPAISPAWN : MonoBehaviour {
+
+    public GameObject checkpoint;
+    public bool free = true;
+}
