@@ -1,0 +1,219 @@
+// The host: does Unity's part for the game's scripts. It builds the scenes, runs the engine stand-in's loop,
+// prints what the screen shows and turns typed commands into what a player's fingers do.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		HostSettings.Read(args);
+		Scenes.Register();
+		ScreenPrinter printer = new ScreenPrinter(Console.Out);
+		Engine.Start(0);
+		Engine.Run(0.02f);
+		printer.Print();
+		string line;
+		while (!Engine.quit && (line = Console.ReadLine()) != null)
+		{
+			string reply = Commands.Run(line, printer);
+			if (reply != null)
+				Console.WriteLine(reply);
+			printer.Print();
+		}
+		return 0;
+	}
+}
+
+// What the host takes from the command line: where PlayerPrefs live and where the master server is.
+public static class HostSettings
+{
+	public static string prefsFile = "game.prefs";
+	public static string masterServer = "http://127.0.0.1:8080/";
+
+	public static void Read(string[] args)
+	{
+		for (int i = 0; i + 1 < args.Length; i += 2)
+		{
+			if (args[i] == "--prefs")
+				prefsFile = args[i + 1];
+			if (args[i] == "--master")
+				masterServer = args[i + 1];
+		}
+		PlayerPrefs.path = Path.GetFullPath(prefsFile);
+	}
+}
+
+// Typed commands: what a player's fingers do.
+public static class Commands
+{
+	public const string Help = "commands: press Component.Method [arg] | click <button object> | tap <gui button text> | type <object> <text> | touch x y [x y] | release | key <KeyCode> | wait <seconds> | show | quit";
+
+	public static string Run(string line, ScreenPrinter printer)
+	{
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#"))
+			return null;
+		string[] words = line.Split(new[] { ' ' }, 2);
+		string rest = words.Length > 1 ? words[1].Trim() : "";
+		switch (words[0])
+		{
+			case "press":
+				return Press(rest);
+			case "click":
+				Button button = Find<Button>(rest);
+				if (button == null)
+					return "no button " + rest;
+				button.onClick.Invoke();
+				break;
+			case "tap":
+				Engine.TapButton(rest);
+				Engine.Frame();
+				return null;
+			case "type":
+				string[] target = rest.Split(new[] { ' ' }, 2);
+				string text = target.Length > 1 ? target[1] : "";
+				InputField field = Find<InputField>(target[0]);
+				Text label = Find<Text>(target[0]);
+				if (field != null)
+					field.text = text;
+				else if (label != null)
+					label.text = text;
+				else
+					return "no text field " + target[0];
+				break;
+			case "touch":
+				Engine.touches.Clear();
+				string[] xy = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				for (int i = 0; i + 1 < xy.Length; i += 2)
+					Engine.touches.Add(new Touch { position = new Vector2(Number(xy[i]), Number(xy[i + 1])) });
+				break;
+			case "release":
+				Engine.touches.Clear();
+				break;
+			case "key":
+				Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest));
+				break;
+			case "wait":
+				for (float waited = 0; waited < Number(rest) - 0.001f && !Engine.quit; waited += 0.02f)
+				{
+					Engine.Frame();
+					printer.Print();
+				}
+				return null;
+			case "show":
+				printer.Reset();
+				return null;
+			case "quit":
+				Engine.quit = true;
+				return null;
+			default:
+				return Help;
+		}
+		Engine.Frame();
+		return null;
+	}
+
+	// Calls a component's public handler with its argument, as Unity's button wiring does.
+	static string Press(string rest)
+	{
+		string[] words = rest.Split(new[] { ' ' }, 2);
+		string[] names = words[0].Split('.');
+		if (names.Length != 2)
+			return Help;
+		foreach (GameObject go in Engine.Objects)
+		{
+			if (!go.activeInHierarchy)
+				continue;
+			foreach (Component component in go.GetComponents<Component>())
+			{
+				if (component.GetType().Name != names[0])
+					continue;
+				MethodInfo method = component.GetType().GetMethod(names[1], BindingFlags.Public | BindingFlags.Instance);
+				if (method == null)
+					return "no method " + words[0];
+				object[] args = new object[method.GetParameters().Length];
+				if (args.Length == 1)
+					args[0] = Convert.ChangeType(words.Length > 1 ? words[1] : "", method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture);
+				method.Invoke(component, args);
+				Engine.Frame();
+				return null;
+			}
+		}
+		return "no active " + names[0];
+	}
+
+	static T Find<T>(string name) where T : Component
+	{
+		foreach (GameObject go in Engine.Objects)
+			if (go.name == name && go.activeInHierarchy && go.GetComponent<T>() != null)
+				return go.GetComponent<T>();
+		return null;
+	}
+
+	static float Number(string text)
+	{
+		return float.Parse(text, CultureInfo.InvariantCulture);
+	}
+}
+
+// Prints what the screen shows, each thing once when it changes.
+public class ScreenPrinter
+{
+	readonly TextWriter output;
+	HashSet<string> lastDraws = new HashSet<string>();
+	readonly Dictionary<GameObject, string> texts = new Dictionary<GameObject, string>();
+	readonly Dictionary<GameObject, bool> active = new Dictionary<GameObject, bool>();
+	readonly List<string> events = new List<string>();
+
+	public ScreenPrinter(TextWriter output)
+	{
+		this.output = output;
+		Engine.Log += message => events.Add(message);
+	}
+
+	public void Reset()
+	{
+		lastDraws.Clear();
+		texts.Clear();
+		active.Clear();
+	}
+
+	public void Print()
+	{
+		string lastEvent = null;
+		foreach (string message in events)
+			if (message != lastEvent)
+				output.WriteLine("[" + (lastEvent = message) + "]");
+		events.Clear();
+
+		HashSet<string> draws = new HashSet<string>();
+		foreach (GuiDraw draw in Engine.GuiDraws)
+		{
+			string shown = draw.kind + ": " + (draw.kind == "texture" ? draw.texture : draw.text);
+			if (draw.color.a > 0 && draws.Add(shown) && !lastDraws.Contains(shown))
+				output.WriteLine(shown.Replace("\n", " / "));
+		}
+		lastDraws = draws;
+
+		foreach (GameObject go in Engine.Objects)
+		{
+			bool on = go.activeSelf;
+			if (active.TryGetValue(go, out bool was) && was != on && go.GetComponent<UnityEngine.AI.NavMeshAgent>() == null)
+				output.WriteLine((on ? "on: " : "off: ") + go.name);
+			active[go] = on;
+			Text text = go.GetComponent<Text>();
+			if (text == null || !go.activeInHierarchy)
+				continue;
+			string value = text.text ?? "";
+			if (texts.TryGetValue(go, out string before) ? before != value : value.Length > 0)
+				output.WriteLine("text " + go.name + ": " + value.Replace("\n", " / "));
+			texts[go] = value;
+		}
+	}
+}

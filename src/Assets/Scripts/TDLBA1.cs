@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TDLBA1 : MonoBehaviour {
+
+	public Button theButton;
+}

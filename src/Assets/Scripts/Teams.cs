@@ -1,0 +1,7 @@
+public enum Teams
+{
+	NONE,
+	SWAT,
+	COP = SWAT,
+	ROBBER
+}
