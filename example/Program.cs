@@ -169,6 +169,7 @@ public class ScreenPrinter
 	HashSet<string> lastDraws = new HashSet<string>();
 	readonly Dictionary<GameObject, string> texts = new Dictionary<GameObject, string>();
 	readonly Dictionary<GameObject, bool> active = new Dictionary<GameObject, bool>();
+	readonly Dictionary<GameObject, string> playing = new Dictionary<GameObject, string>();
 	readonly List<string> events = new List<string>();
 
 	public ScreenPrinter(TextWriter output)
@@ -182,6 +183,7 @@ public class ScreenPrinter
 		lastDraws.Clear();
 		texts.Clear();
 		active.Clear();
+		playing.Clear();
 	}
 
 	public void Print()
@@ -207,6 +209,13 @@ public class ScreenPrinter
 			if (active.TryGetValue(go, out bool was) && was != on && go.GetComponent<UnityEngine.AI.NavMeshAgent>() == null)
 				output.WriteLine((on ? "on: " : "off: ") + go.name);
 			active[go] = on;
+			Animation animation = go.GetComponent<Animation>();
+			if (animation != null && go.transform is RectTransform)
+			{
+				if (animation.playing != null && (!playing.TryGetValue(go, out string was2) || was2 != animation.playing))
+					output.WriteLine("play: " + go.name + " " + animation.playing);
+				playing[go] = animation.playing;
+			}
 			Text text = go.GetComponent<Text>();
 			if (text == null || !go.activeInHierarchy)
 				continue;

@@ -47,9 +47,9 @@ public static partial class Scenes
 	{
 		MainMenu menu = Make<MainMenu>("Main Menu");
 		for (int i = 0; i < menu.MenusTransform.Length; i++)
-			menu.MenusTransform[i] = Clips(Make("Menu " + i, menu.transform), "MenuShow", 0.5f, "MenuHide", 0.5f).transform;
+			menu.MenusTransform[i] = Clips(Make<RectTransform>("Menu " + i, menu.transform).gameObject, "MenuShow", 0.5f, "MenuHide", 0.5f).transform;
 		for (int i = 0; i < menu.MPMenusTransform.Length; i++)
-			menu.MPMenusTransform[i] = Clips(Make("MP Menu " + i, menu.transform), "MenuShow2", 0.5f, "MenuHide2", 0.5f).transform;
+			menu.MPMenusTransform[i] = Clips(Make<RectTransform>("MP Menu " + i, menu.transform).gameObject, "MenuShow2", 0.5f, "MenuHide2", 0.5f).transform;
 		menu.missions = new Sprite[6];
 		menu.loadingMsg = Make<Text>("loadingMsg", menu.transform).gameObject;
 		menu.mpIName = Make<Text>("mpIName", menu.transform, false);
@@ -64,6 +64,10 @@ public static partial class Scenes
 		menu.topPlayerInfo = topRow.AddComponent<Text>();
 		Fill(topRow.AddComponent<TopPlayerInfo>());
 		Fill(menu);
+
+		GameObject camera = Make("Menu Camera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<TouchCamera>();
 	}
 
 	static void BuildLobby()

@@ -30,15 +30,18 @@ public static class AdmobAdAgent
 			handlers();
 	}
 
-	// Keeps the first listener object across levels and destroys any later copy of it.
+	private static GameObject retained;
+
+	// Keeps the first listener object across levels and destroys any later copy of it while that one lives.
 	public static void RetainGameObject(ref bool instanceFound, GameObject gameObject, GameObject[] children)
 	{
-		if (instanceFound)
+		if (instanceFound && retained != null)
 		{
 			UnityEngine.Object.Destroy(gameObject);
 			return;
 		}
 		instanceFound = true;
+		retained = gameObject;
 		UnityEngine.Object.DontDestroyOnLoad(gameObject);
 	}
 }
