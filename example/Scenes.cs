@@ -14,6 +14,7 @@ public static partial class Scenes
 		Engine.RegisterScene(MainMenu, "Main Menu", BuildMainMenu);
 		Engine.RegisterScene(Lobby, "Lobby", BuildLobby);
 		RegisterMissions();
+		RegisterCoop();
 	}
 
 	// The logo, and the objects that live across levels.
