@@ -171,6 +171,7 @@ public class ScreenPrinter
 	readonly Dictionary<GameObject, bool> active = new Dictionary<GameObject, bool>();
 	readonly Dictionary<GameObject, string> playing = new Dictionary<GameObject, string>();
 	readonly List<string> events = new List<string>();
+	string lastEvent;
 
 	public ScreenPrinter(TextWriter output)
 	{
@@ -184,11 +185,11 @@ public class ScreenPrinter
 		texts.Clear();
 		active.Clear();
 		playing.Clear();
+		lastEvent = null;
 	}
 
 	public void Print()
 	{
-		string lastEvent = null;
 		foreach (string message in events)
 			if (message != lastEvent)
 				output.WriteLine("[" + (lastEvent = message) + "]");

@@ -18,7 +18,7 @@ namespace UnityEngine
         private static int frameCount;
         private static bool inFrame;
         private static bool loading;
-        private static List<GameObject> built;      // objects created by the scene build under way, else null
+        internal static List<GameObject> built;     // objects created by the scene build under way, else null
         private static int pendingLevel = -1;
         private static HashSet<KeyCode> pressedKeys = new HashSet<KeyCode>();
         private static HashSet<KeyCode> keysThisFrame = new HashSet<KeyCode>();
@@ -95,6 +95,7 @@ namespace UnityEngine
                 pressedKeys = new HashSet<KeyCode>();
                 tapsThisFrame = pendingTaps;
                 pendingTaps = new List<string>();
+                Network.Poll();     // while connected: waits for the wall clock, then handles what arrived
 
                 foreach (MonoBehaviour mb in Behaviours())
                     if (mb.live)
