@@ -231,6 +231,27 @@ public static partial class Scenes
 		return trucks;
 	}
 
+	// The blood the scripts spill, with its splash sound.
+	static Transform Blood()
+	{
+		destroyBlood blood = Engine.Prefab("blood").AddComponent<destroyBlood>();
+		blood.audio = blood.gameObject.AddComponent<AudioSource>();
+		blood.audio.clip = new AudioClip { name = "blood" };
+		return blood.transform;
+	}
+
+	// A grenade as the player's throw would instantiate it (type 1 frag, 2 stun), with its explosion and smoke.
+	static void Grenade(string name, int type)
+	{
+		Grenade grenade = Engine.Prefab(name).AddComponent<Grenade>();
+		grenade.type = type;
+		grenade.audio = grenade.gameObject.AddComponent<AudioSource>();
+		grenade.explosionPrefab = Engine.Prefab(name + " explosion").transform;
+		grenade.explosionPrefab.gameObject.AddComponent<AudioSource>();
+		grenade.grenadeSmoke = Engine.Prefab(name + " smoke").transform;
+		Fill(grenade);
+	}
+
 	// A body the ray casts hit: a sphere of radius 0.5 a metre up, within the height of a man.
 	static void Body(GameObject go)
 	{
@@ -246,10 +267,12 @@ public static partial class Scenes
 		public readonly GameObject root;
 		public readonly GameObject player;
 		readonly Vector3 start;
+		readonly Teams team;
 
 		public Side(string name, Teams team, Vector3 start, float yaw, Transform ui)
 		{
 			this.start = start;
+			this.team = team;
 			root = Make(name, active: false);
 			player = Make("Player", root.transform, tag: "Player");
 			player.transform.position = start;
@@ -265,6 +288,8 @@ public static partial class Scenes
 			stats.playerController = controller;
 			Fill(controller);
 			Fill(stats);
+			Grenade("grenade", 1);
+			Grenade("stun grenade", 2);
 		}
 
 		// Bots of a team in a row from one point to another, in the order the script brings them in, staggered across
@@ -309,10 +334,11 @@ public static partial class Scenes
 			Set(script, "SWATAI", new AI[swats.Length]);
 			Set(script, "Robbers", robbers);
 			Set(script, "RobberAI", new AI[robbers.Length]);
+			player.GetComponent<PlayerStats>().maxKills = team == Teams.COP ? robbers.Length : swats.Length;
 			foreach (FieldInfo field in typeof(T).GetFields())
 			{
 				if (field.Name == "blood")
-					field.SetValue(script, Engine.Prefab("blood").AddComponent<destroyBlood>().transform);
+					field.SetValue(script, Blood());
 				if (field.Name.StartsWith("shootingSounds"))
 					field.SetValue(script, Make<AudioSource>(field.Name, root.transform).gameObject);
 			}
