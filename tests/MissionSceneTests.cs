@@ -76,6 +76,19 @@ public class MissionSceneTests
 		Assert.True(robber.jewelry[0] == null);
 		Assert.True(first == null);
 		Assert.Equal(robber.jewelry[1].transform.position.z, robber.stealButtonId.transform.position.z);
+
+		// the last jewel taken, the SWAT trucks drive in
+		Assert.False(robber.swatTrucks[0].activeSelf);
+		for (int i = 1; i < robber.jewelry.Length; i++)
+		{
+			robber.stealButtonId.GetComponent<TDLBA>().theButton.onClick.Invoke();
+			Engine.Frame();
+		}
+		Engine.Frame();
+		Assert.True(robber.swatTrucks[0].activeSelf);
+		float x = robber.swatTrucks[0].transform.position.x;
+		Engine.Run(0.5f);
+		Assert.True(robber.swatTrucks[0].transform.position.x < x);
 		Assert.Empty(errors);
 	}
 

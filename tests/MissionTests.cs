@@ -84,6 +84,28 @@ public class MissionTests
 		Play.Until(() => Application.loadedLevel == Scenes.MainMenu, 4);
 	}
 
+	// In the bank's safe the money counts only while the team mate stands in it too: alone, the HUD calls for him.
+	[Fact]
+	public void TheMoneyCountsOnlyWhileThePlayerAndTheTeamMateStandInTheSafe()
+	{
+		BankRobberyRobber robber = StartMission<BankRobberyRobber>(1, Robber, 2, 1);
+		PlayerStats player = SkipIntro(robber.Player);
+		player.transform.position = new Vector3(12, 0, -20);
+		player.playerController.teamAI.transform.position = new Vector3(40, 0, 0);
+		Engine.Run(0.1f);
+		Assert.Equal("You can't steal alone. Call your teammate!", player.playerController.playerHud.bigInfoText.text);
+		Assert.DoesNotContain(Engine.GuiDraws, d => d.text != null && d.text.StartsWith("$"));
+		Play.Until(() => Engine.GuiDraws.Any(d => d.text != null && d.text.StartsWith("$")), 20);
+		int before = Money();
+		Engine.Run(0.5f);
+		Assert.True(Money() > before);
+	}
+
+	static int Money()
+	{
+		return int.Parse(Engine.GuiDraws.Last(d => d.text != null && d.text.StartsWith("$")).text.Substring(1));
+	}
+
 	// A bot dies once: a second hit does not count again; the player's own side's dead never count.
 	[Fact]
 	public void ABotDiesOnceAndOnlyTheEnemysDeadCount()
