@@ -1,10 +1,12 @@
 // The host: does Unity's part for the game's scripts. It builds the scenes, runs the engine stand-in's loop,
 // prints what the screen shows and turns typed commands into what a player's fingers do.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,9 +20,32 @@ public static class Program
 		Engine.Start(0);
 		Engine.Run(0.02f);
 		printer.Print();
-		string line;
-		while (!Engine.quit && (line = Console.ReadLine()) != null)
+		// Typed lines come in on a thread of their own: while this peer is on the network the loop runs on in real
+		// time between them; disconnected, it waits for the next one, as before.
+		BlockingCollection<string> lines = new BlockingCollection<string>();
+		new Thread(() =>
 		{
+			string typed;
+			while ((typed = Console.ReadLine()) != null)
+				lines.Add(typed);
+			lines.CompleteAdding();
+		}) { IsBackground = true }.Start();
+		while (!Engine.quit)
+		{
+			string line;
+			if (Network.peerType == NetworkPeerType.Disconnected)
+			{
+				if (!lines.TryTake(out line, Timeout.Infinite))
+					break;
+			}
+			else if (!lines.TryTake(out line))
+			{
+				if (lines.IsCompleted)
+					break;
+				Engine.Frame();
+				printer.Print();
+				continue;
+			}
 			string reply = Commands.Run(line, printer);
 			if (reply != null)
 				Console.WriteLine(reply);
@@ -30,11 +55,14 @@ public static class Program
 	}
 }
 
-// What the host takes from the command line: where PlayerPrefs live and where the master server is.
+// What the host takes from the command line: where PlayerPrefs live, where the master server is, and the port and the
+// master server's id of a server hosted from the menu.
 public static class HostSettings
 {
 	public static string prefsFile = "game.prefs";
 	public static string masterServer = "http://127.0.0.1:8080/";
+	public static int port = 25000;
+	public static int serverId = 1;
 
 	public static void Read(string[] args)
 	{
@@ -44,6 +72,10 @@ public static class HostSettings
 				prefsFile = args[i + 1];
 			if (args[i] == "--master")
 				masterServer = args[i + 1];
+			if (args[i] == "--port")
+				port = int.Parse(args[i + 1]);
+			if (args[i] == "--server-id")
+				serverId = int.Parse(args[i + 1]);
 		}
 		PlayerPrefs.path = Path.GetFullPath(prefsFile);
 	}
@@ -52,7 +84,7 @@ public static class HostSettings
 // Typed commands: what a player's fingers do.
 public static class Commands
 {
-	public const string Help = "commands: press Component.Method [arg] | click <button object> | tap <gui button text> | type <object> <text> | touch x y [x y] | release | key <KeyCode> | wait <seconds> | show | quit";
+	public const string Help = "commands: press Component.Method [arg] | click <button object> | tap <gui button text> | type <object> <text> | touch x y [x y] | release | key <KeyCode> | join <ip> <port> | wait <seconds> | show | quit";
 
 	public static string Run(string line, ScreenPrinter printer)
 	{
@@ -99,11 +131,22 @@ public static class Commands
 			case "key":
 				Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest));
 				break;
+			case "join":
+				string[] address = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (address.Length != 2)
+					return Help;
+				GameObject.FindGameObjectWithTag("Multiplayer Manager").GetComponent<MultiplayerManager>().JoinServer(address[0], int.Parse(address[1]));
+				break;
 			case "wait":
+				// game time keeps to the clock, as on a device, so downloads and the network answer within it
+				System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 				for (float waited = 0; waited < Number(rest) - 0.001f && !Engine.quit; waited += 0.02f)
 				{
 					Engine.Frame();
 					printer.Print();
+					int ahead = (int)(waited * 1000 - clock.ElapsedMilliseconds);
+					if (ahead > 0)
+						Thread.Sleep(ahead);
 				}
 				return null;
 			case "show":
@@ -168,6 +211,7 @@ public class ScreenPrinter
 	readonly TextWriter output;
 	HashSet<string> lastDraws = new HashSet<string>();
 	readonly Dictionary<GameObject, string> texts = new Dictionary<GameObject, string>();
+	readonly Dictionary<GameObject, Color> colors = new Dictionary<GameObject, Color>();
 	readonly Dictionary<GameObject, bool> active = new Dictionary<GameObject, bool>();
 	readonly Dictionary<GameObject, string> playing = new Dictionary<GameObject, string>();
 	readonly List<string> events = new List<string>();
@@ -183,6 +227,7 @@ public class ScreenPrinter
 	{
 		lastDraws.Clear();
 		texts.Clear();
+		colors.Clear();
 		active.Clear();
 		playing.Clear();
 		lastEvent = null;
@@ -224,6 +269,9 @@ public class ScreenPrinter
 			if (texts.TryGetValue(go, out string before) ? before != value : value.Length > 0)
 				output.WriteLine("text " + go.name + ": " + value.Replace("\n", " / "));
 			texts[go] = value;
+			if (colors.TryGetValue(go, out Color color) && !color.Equals(text.color))
+				output.WriteLine("color " + go.name + ": " + (text.color.Equals(Color.red) ? "red" : text.color.Equals(Color.white) ? "white" : text.color.ToString()));
+			colors[go] = text.color;
 		}
 	}
 }

@@ -35,7 +35,9 @@ public static partial class Scenes
 		for (int i = 0; i < warnings.warnings.Length; i++)
 			warnings.warnings[i] = Make("Warning " + i, manager.transform, false);
 		manager.AddComponent<MasterServerTools>();
-		manager.AddComponent<MultiplayerManager>();
+		MultiplayerManager multiplayerManager = manager.AddComponent<MultiplayerManager>();
+		multiplayerManager.port = HostSettings.port;
+		multiplayerManager.serverId = HostSettings.serverId;
 
 		GameObject music = Make("Music", tag: "Music");
 		music.AddComponent<AudioSource>();

@@ -471,8 +471,8 @@ namespace UnityEngine
                     for (int i = 0; i < array.Length; i++)
                         copy.SetValue(CopyValue(array.GetValue(i), map), i);
                     return copy;
-                case Events.UnityEvent _:
-                    return new Events.UnityEvent();   // listeners added at run time are not copied
+                case Events.UnityEvent unityEvent:
+                    return unityEvent.CloneFor(map);
                 case GUIStyle style:
                     return style.Copy();
                 default:

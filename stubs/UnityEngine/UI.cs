@@ -1,4 +1,5 @@
 // Part of the stand-in for the Unity engine: the uGUI components and UnityEvent.
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -51,10 +52,27 @@ namespace UnityEngine.Events
     public class UnityEvent
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
+        private readonly List<UnityAction> persistent = new List<UnityAction>();   // wired while a scene is built
 
         public void AddListener(UnityAction call)
         {
             listeners.Add(call);
+            if (Engine.built != null)
+                persistent.Add(call);
+        }
+
+        // A clone keeps the scene's wiring, aimed at the clone's own objects; listeners added in play are not copied.
+        internal UnityEvent CloneFor(Dictionary<Object, Object> map)
+        {
+            var copy = new UnityEvent();
+            foreach (UnityAction call in persistent)
+            {
+                UnityAction wired = call.Target is Object target && map.TryGetValue(target, out Object mapped)
+                    ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), mapped, call.Method) : call;
+                copy.listeners.Add(wired);
+                copy.persistent.Add(wired);
+            }
+            return copy;
         }
 
         public void RemoveListener(UnityAction call)

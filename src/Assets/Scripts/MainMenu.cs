@@ -600,6 +600,7 @@ public class MainMenu : MonoBehaviour {
 	}
 	public void BeginHost()
 	{
+		multiplayerManager.BeginHost();
 	}
     IEnumerator LoadServersList(int firstTime)
     {

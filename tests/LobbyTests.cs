@@ -1,0 +1,239 @@
+// MultiplayerManager's hosting, joining and lobby: the server's handling of the lobby's RPCs in this process, and a
+// client (this process) with the host program (Host.dll) as the dedicated server in another.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class LobbyTests
+{
+	[Fact]
+	public void AClientJoinsTheDedicatedServersLobbyChatsAndLeaves()
+	{
+		int port = FreePort();
+		using (HostProcess server = new HostProcess(port))
+		{
+			MultiplayerManager manager = Join(port, "Bob");
+			Lobby lobby = Play.Get<Lobby>();
+			Assert.Equal("Bob", lobby.playersText.text);
+			server.WaitFor("text playersText: Bob");
+
+			lobby.UpdateGameInfo(2);
+			lobby.UpdateGameInfo(4);
+			server.WaitFor("text mpMissionName: Casino Robbery");
+			server.WaitFor("color robbersTeam: red");
+
+			lobby.chatInput.text = "you suck";
+			lobby.SendChatMessageToServer();
+			lobby.chatInput.text = "hi";
+			lobby.SendChatMessageToServer();
+			Wait(() => lobby.chat.chatLines[0].text == "Bob: hi");     // back from the server
+			server.WaitFor("text Chat line 0: Bob: hi");
+			Assert.Null(lobby.chat.chatLines[1].text);
+			Assert.False(server.Saw("text Chat line 0: Bob: you suck"));
+
+			lobby.SendDisconnectRequest();
+			Assert.Equal(Scenes.MainMenu, Application.loadedLevel);
+			Assert.False(manager.mpUiWarnings.warnings[1].activeSelf);
+			server.WaitFor("text playersText: ");
+		}
+	}
+
+	[Fact]
+	public void AnIdleClientAndOneWhoseServerGoesAwayGetAWarningAndTheMainMenu()
+	{
+		int port = FreePort();
+		MultiplayerManager manager;
+		using (HostProcess server = new HostProcess(port))
+		{
+			manager = Join(port, "Bob");
+			manager.inactivity = Time.time - 301;
+			Wait(() => Application.loadedLevel == Scenes.MainMenu);
+			Assert.True(manager.mpUiWarnings.warnings[2].activeSelf);
+			Assert.False(manager.mpUiWarnings.warnings[1].activeSelf);
+
+			manager.JoinServer("127.0.0.1", port);
+			Wait(() => manager.gamePlayers == "Bob");
+		}
+		Wait(() => Application.loadedLevel == Scenes.MainMenu);
+		Assert.True(manager.mpUiWarnings.warnings[1].activeSelf);
+	}
+
+	[Fact]
+	public void JoiningWhereNobodyListensShowsAWarningInTheMenu()
+	{
+		Play.ToMainMenu();
+		MultiplayerManager manager = Play.Get<MultiplayerManager>();
+		manager.JoinServer("127.0.0.1", FreePort());
+		Wait(() => manager.mpUiWarnings.warnings[0].activeSelf);
+		Assert.Equal(Scenes.MainMenu, Application.loadedLevel);
+		Assert.False(manager.playerSettings.loadingScreen.showLoading);
+	}
+
+	[Fact]
+	public void TheServerStartsTheMissionWhenEveryRegisteredPlayerIsReady()
+	{
+		MultiplayerManager manager = HostCoop();
+		NetworkPlayer ann = Client(1), bob = Client(2);
+		Receive(manager, "RegisterPlayer", "Ann", ann);
+		Receive(manager, "RegisterPlayer", "Bob", bob);
+		Assert.Equal("Ann\nBob", Play.Get<Lobby>().playersText.text);
+
+		Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
+		Receive(manager, "PlayerReady", 0, "Bob", bob, 1);
+		Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
+		Assert.Equal(Scenes.Lobby, Application.loadedLevel);
+		Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
+		Assert.Equal(Scenes.CoopLevel(1), Application.loadedLevel);
+		Engine.Run(0.04f);
+		Assert.NotNull(manager.bankRobberyCop);     // the lobby starts on the cops' side
+	}
+
+	[Fact]
+	public void AChangeOfMissionOrTeamIsFollowedByTheServerAndUnreadiesEveryone()
+	{
+		MultiplayerManager manager = HostCoop();
+		NetworkPlayer ann = Client(1), bob = Client(2);
+		Receive(manager, "RegisterPlayer", "Ann", ann);
+		Receive(manager, "RegisterPlayer", "Bob", bob);
+		Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
+
+		Receive(manager, "Client_UpdateGameInfo", "-", 3, 2, "Bob");
+		Lobby lobby = Play.Get<Lobby>();
+		Assert.Equal("Jewelry Robbery", lobby.mpMissionName.text);
+		Assert.Equal(Color.red, lobby.robbersTeam.color);
+		Assert.Equal("Ann\nBob", lobby.playersText.text);
+		Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
+		Assert.Equal(Scenes.Lobby, Application.loadedLevel);
+		Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
+		Assert.Equal(Scenes.CoopLevel(3), Application.loadedLevel);
+		Engine.Run(0.04f);
+		Assert.NotNull(manager.cityRobberyRobber);
+	}
+
+	[Fact]
+	public void APlayerWhoLeavesIsDroppedAndThoseLeftStartIfAllReady()
+	{
+		MultiplayerManager manager = HostCoop();
+		NetworkPlayer ann = Client(1), bob = Client(2);
+		Receive(manager, "RegisterPlayer", "Ann", ann);
+		Receive(manager, "RegisterPlayer", "Bob", bob);
+		Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
+
+		Engine.Broadcast("OnPlayerDisconnected", bob);
+		Assert.Equal("Ann", manager.gamePlayers);
+		Assert.Single(manager.playersList);
+		Assert.Equal(Scenes.CoopLevel(1), Application.loadedLevel);
+	}
+
+	// Co-op hosted from the menu on a free port; the server's lobby started.
+	static MultiplayerManager HostCoop()
+	{
+		Play.ToMainMenu();
+		MultiplayerManager manager = Play.Get<MultiplayerManager>();
+		manager.port = FreePort();
+		Play.Get<MainMenu>().UpdateMenu(11);
+		Play.Get<MainMenu>().BeginHost();
+		Engine.Frame();
+		Assert.True(Network.isServer);
+		return manager;
+	}
+
+	// An RPC from a client's lobby as the server runs it.
+	static void Receive(MultiplayerManager manager, string rpc, params object[] args)
+	{
+		manager.nView.RPC(rpc, RPCMode.Server, args);
+	}
+
+	// A client as the server knows it (the stand-in makes them only as clients connect).
+	static NetworkPlayer Client(int index)
+	{
+		return (NetworkPlayer)Activator.CreateInstance(typeof(NetworkPlayer), BindingFlags.Instance | BindingFlags.NonPublic, null,
+			new object[] { index, "127.0.0.1", 50000 + index }, null);
+	}
+
+	// From the main menu to the server's lobby under that name, registered.
+	static MultiplayerManager Join(int port, string name)
+	{
+		Play.ToMainMenu();
+		Play.Get<MainMenu>().mpName.text = name;
+		Play.Get<MainMenu>().UpdateMenu(13);
+		MultiplayerManager manager = Play.Get<MultiplayerManager>();
+		manager.JoinServer("127.0.0.1", port);
+		Wait(() => manager.gamePlayers == name);
+		return manager;
+	}
+
+	// Frames until the condition holds, in real time.
+	static void Wait(Func<bool> condition)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
+			Engine.Frame();
+			if (Network.peerType == NetworkPeerType.Disconnected)
+				Thread.Sleep(20);
+		}
+	}
+
+	static int FreePort()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+
+	// The host program hosting Co-op from its menu on that port, as a dedicated server; keeps what its screen shows.
+	// Ends when its stdin closes.
+	class HostProcess : IDisposable
+	{
+		readonly Process process;
+		readonly List<string> lines = new List<string>();
+
+		public HostProcess(int port)
+		{
+			ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
+			start.ArgumentList.Add(typeof(Program).Assembly.Location);
+			foreach (string arg in new[] { "--prefs", Path.GetTempFileName(), "--master", "http://127.0.0.1:1/", "--port", port.ToString() })
+				start.ArgumentList.Add(arg);
+			start.RedirectStandardInput = true;
+			start.RedirectStandardOutput = true;
+			process = Process.Start(start);
+			process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+			process.BeginOutputReadLine();
+			process.StandardInput.WriteLine("wait 7");
+			process.StandardInput.WriteLine("press MainMenu.UpdateMenu 11");
+			process.StandardInput.WriteLine("press MainMenu.BeginHost");
+			process.StandardInput.Flush();
+			WaitFor("[level: Lobby]");
+		}
+
+		public bool Saw(string line)
+		{
+			lock (lines)
+				return lines.Contains(line);
+		}
+
+		public void WaitFor(string line)
+		{
+			Wait(() => Saw(line));
+		}
+
+		public void Dispose()
+		{
+			process.StandardInput.Close();
+			if (!process.WaitForExit(5000))
+				process.Kill();
+			process.Dispose();
+		}
+	}
+}
