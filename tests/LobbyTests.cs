@@ -1,13 +1,8 @@
 // MultiplayerManager's hosting, joining and lobby: the server's handling of the lobby's RPCs in this process, and a
 // client (this process) with the host program (Host.dll) as the dedicated server in another.
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -16,8 +11,8 @@ public class LobbyTests
 	[Fact]
 	public void AClientJoinsTheDedicatedServersLobbyChatsAndLeaves()
 	{
-		int port = FreePort();
-		using (HostProcess server = new HostProcess(port))
+		int port = Play.FreePort();
+		using (PeerProcess server = CoopServer(port))
 		{
 			MultiplayerManager manager = Join(port, "Bob");
 			Lobby lobby = Play.Get<Lobby>();
@@ -33,7 +28,7 @@ public class LobbyTests
 			lobby.SendChatMessageToServer();
 			lobby.chatInput.text = "hi";
 			lobby.SendChatMessageToServer();
-			Wait(() => lobby.chat.chatLines[0].text == "Bob: hi");     // back from the server
+			Play.WaitReal(() => lobby.chat.chatLines[0].text == "Bob: hi");     // back from the server
 			server.WaitFor("text Chat line 0: Bob: hi");
 			Assert.Null(lobby.chat.chatLines[1].text);
 			Assert.False(server.Saw("text Chat line 0: Bob: you suck"));
@@ -48,20 +43,20 @@ public class LobbyTests
 	[Fact]
 	public void AnIdleClientAndOneWhoseServerGoesAwayGetAWarningAndTheMainMenu()
 	{
-		int port = FreePort();
+		int port = Play.FreePort();
 		MultiplayerManager manager;
-		using (HostProcess server = new HostProcess(port))
+		using (PeerProcess server = CoopServer(port))
 		{
 			manager = Join(port, "Bob");
 			manager.inactivity = Time.time - 301;
-			Wait(() => Application.loadedLevel == Scenes.MainMenu);
+			Play.WaitReal(() => Application.loadedLevel == Scenes.MainMenu);
 			Assert.True(manager.mpUiWarnings.warnings[2].activeSelf);
 			Assert.False(manager.mpUiWarnings.warnings[1].activeSelf);
 
 			manager.JoinServer("127.0.0.1", port);
-			Wait(() => manager.gamePlayers == "Bob");
+			Play.WaitReal(() => manager.gamePlayers == "Bob");
 		}
-		Wait(() => Application.loadedLevel == Scenes.MainMenu);
+		Play.WaitReal(() => Application.loadedLevel == Scenes.MainMenu);
 		Assert.True(manager.mpUiWarnings.warnings[1].activeSelf);
 	}
 
@@ -70,8 +65,8 @@ public class LobbyTests
 	{
 		Play.ToMainMenu();
 		MultiplayerManager manager = Play.Get<MultiplayerManager>();
-		manager.JoinServer("127.0.0.1", FreePort());
-		Wait(() => manager.mpUiWarnings.warnings[0].activeSelf);
+		manager.JoinServer("127.0.0.1", Play.FreePort());
+		Play.WaitReal(() => manager.mpUiWarnings.warnings[0].activeSelf);
 		Assert.Equal(Scenes.MainMenu, Application.loadedLevel);
 		Assert.False(manager.playerSettings.loadingScreen.showLoading);
 	}
@@ -137,7 +132,7 @@ public class LobbyTests
 	{
 		Play.ToMainMenu();
 		MultiplayerManager manager = Play.Get<MultiplayerManager>();
-		manager.port = FreePort();
+		manager.port = Play.FreePort();
 		Play.Get<MainMenu>().UpdateMenu(11);
 		Play.Get<MainMenu>().BeginHost();
 		Engine.Frame();
@@ -166,74 +161,19 @@ public class LobbyTests
 		Play.Get<MainMenu>().UpdateMenu(13);
 		MultiplayerManager manager = Play.Get<MultiplayerManager>();
 		manager.JoinServer("127.0.0.1", port);
-		Wait(() => manager.gamePlayers == name);
+		Play.WaitReal(() => manager.gamePlayers == name);
 		return manager;
 	}
 
-	// Frames until the condition holds, in real time.
-	static void Wait(Func<bool> condition)
+	// The host program hosting Co-op from its menu on that port, as a dedicated server, its lobby up.
+	static PeerProcess CoopServer(int port)
 	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
-			Engine.Frame();
-			if (Network.peerType == NetworkPeerType.Disconnected)
-				Thread.Sleep(20);
-		}
-	}
-
-	static int FreePort()
-	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
-	}
-
-	// The host program hosting Co-op from its menu on that port, as a dedicated server; keeps what its screen shows.
-	// Ends when its stdin closes.
-	class HostProcess : IDisposable
-	{
-		readonly Process process;
-		readonly List<string> lines = new List<string>();
-
-		public HostProcess(int port)
-		{
-			ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
-			start.ArgumentList.Add(typeof(Program).Assembly.Location);
-			foreach (string arg in new[] { "--prefs", Path.GetTempFileName(), "--master", "http://127.0.0.1:1/", "--port", port.ToString() })
-				start.ArgumentList.Add(arg);
-			start.RedirectStandardInput = true;
-			start.RedirectStandardOutput = true;
-			process = Process.Start(start);
-			process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-			process.BeginOutputReadLine();
-			process.StandardInput.WriteLine("wait 7");
-			process.StandardInput.WriteLine("press MainMenu.UpdateMenu 11");
-			process.StandardInput.WriteLine("press MainMenu.BeginHost");
-			process.StandardInput.Flush();
-			WaitFor("[level: Lobby]");
-		}
-
-		public bool Saw(string line)
-		{
-			lock (lines)
-				return lines.Contains(line);
-		}
-
-		public void WaitFor(string line)
-		{
-			Wait(() => Saw(line));
-		}
-
-		public void Dispose()
-		{
-			process.StandardInput.Close();
-			if (!process.WaitForExit(5000))
-				process.Kill();
-			process.Dispose();
-		}
+		PeerProcess server = new PeerProcess(typeof(Program).Assembly.Location, "--prefs", Path.GetTempFileName(),
+			"--master", "http://127.0.0.1:1/", "--port", port.ToString());
+		server.Send("wait 7");
+		server.Send("press MainMenu.UpdateMenu 11");
+		server.Send("press MainMenu.BeginHost");
+		server.WaitFor("[level: Lobby]");
+		return server;
 	}
 }

@@ -3,10 +3,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Stopwatch = System.Diagnostics.Stopwatch;
-using Process = System.Diagnostics.Process;
-using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,22 +13,22 @@ public class NetworkTests
 	[Fact]
 	public void AClientConnectsAndAnRpcGoesToTheServerAndBack()
 	{
-		int port = FreePort();
-		using (Peer server = new Peer("server " + port))
+		int port = Play.FreePort();
+		using (PeerProcess server = Peer("server " + port))
 		{
 			NetworkView view = NetProbe.Attach();
-			Wait(() => server.Saw("server NoError"));
+			Play.WaitReal(() => server.Saw("server NoError"));
 			Assert.Equal(NetworkConnectionError.NoError, Network.Connect("127.0.0.1", port));
-			Wait(() => NetProbe.heard.Contains("OnConnectedToServer 1") && server.Saw("OnPlayerConnected 1"));
+			Play.WaitReal(() => NetProbe.heard.Contains("OnConnectedToServer 1") && server.Saw("OnPlayerConnected 1"));
 			Assert.True(Network.isClient);
 			Assert.Equal("0", Network.connections[0].ToString());
 
 			object[] ping = NetProbe.Ping(view, RPCMode.Server);
-			Wait(() => NetProbe.pong != null && server.Saw("Ping from 1"));
+			Play.WaitReal(() => NetProbe.pong != null && server.Saw("Ping from 1"));
 			Assert.Equal(ping, NetProbe.pong);
 
 			Network.Disconnect();
-			Wait(() => server.Saw("OnPlayerDisconnected 1"));
+			Play.WaitReal(() => server.Saw("OnPlayerDisconnected 1"));
 			Assert.Contains("OnDisconnectedFromServer Disconnected", NetProbe.heard);
 		}
 	}
@@ -41,8 +37,8 @@ public class NetworkTests
 	public void ConnectingWhereNobodyListensFails()
 	{
 		NetProbe.Attach();
-		Network.Connect("127.0.0.1", FreePort());
-		Wait(() => NetProbe.heard.Contains("OnFailedToConnect ConnectionFailed"), 5);
+		Network.Connect("127.0.0.1", Play.FreePort());
+		Play.WaitReal(() => NetProbe.heard.Contains("OnFailedToConnect ConnectionFailed"), 5);
 		Assert.Equal(NetworkPeerType.Disconnected, Network.peerType);
 	}
 
@@ -50,16 +46,16 @@ public class NetworkTests
 	public void ALateJoinerGetsTheBufferedInstantiatesButNotARemovedGroup()
 	{
 		NetProbe.Attach();
-		int port = FreePort();
+		int port = Play.FreePort();
 		Network.InitializeServer(4, port, false);
 		Text prefab = Play.Get<MainMenu>().serverRow;
 		NetworkViewID dropped = ((Text)Network.Instantiate(prefab, Vector3.zero, Quaternion.identity, 1)).GetComponent<NetworkView>().viewID;
 		NetworkViewID kept = ((Text)Network.Instantiate(prefab, Vector3.zero, Quaternion.identity, 2)).GetComponent<NetworkView>().viewID;
 		Assert.NotEqual(dropped, kept);
 		Network.RemoveRPCsInGroup(1);
-		using (Peer client = new Peer("connect " + port))
+		using (PeerProcess client = Peer("connect " + port))
 		{
-			Wait(() => client.Saw("spawned " + kept + " False"));
+			Play.WaitReal(() => client.Saw("spawned " + kept + " False"));
 			Assert.False(client.Saw("spawned " + dropped + " False"));
 		}
 	}
@@ -68,16 +64,16 @@ public class NetworkTests
 	public void AClientsOthersReachesTheServerAndTheOtherClientsOnly()
 	{
 		NetProbe.Attach();
-		int port = FreePort();
+		int port = Play.FreePort();
 		Network.InitializeServer(4, port, false);
-		using (Peer a = new Peer("connect " + port))
+		using (PeerProcess a = Peer("connect " + port))
 		{
-			Wait(() => a.Saw("OnConnectedToServer 1"));
-			using (Peer b = new Peer("connect " + port))
+			Play.WaitReal(() => a.Saw("OnConnectedToServer 1"));
+			using (PeerProcess b = Peer("connect " + port))
 			{
-				Wait(() => b.Saw("OnConnectedToServer 2"));
+				Play.WaitReal(() => b.Saw("OnConnectedToServer 2"));
 				a.Send("ping Others");
-				Wait(() => b.Saw("Ping from 1") && a.Saw("Pong"));     // the server's answer, after any relay to a
+				Play.WaitReal(() => b.Saw("Ping from 1") && a.Saw("Pong"));     // the server's answer, after any relay to a
 				Assert.Contains("Ping from 1", NetProbe.heard);
 				Assert.False(a.Saw("Ping from 1"));
 			}
@@ -88,14 +84,14 @@ public class NetworkTests
 	public void StateGoesOnlyToThePlayersInTheViewsScope()
 	{
 		NetworkView view = NetProbe.Attach();
-		int port = FreePort();
+		int port = Play.FreePort();
 		Network.InitializeServer(4, port, false);
-		using (Peer client = new Peer("connect " + port))
+		using (PeerProcess client = Peer("connect " + port))
 		{
-			Wait(() => NetProbe.heard.Contains("OnPlayerConnected 1"));
+			Play.WaitReal(() => NetProbe.heard.Contains("OnPlayerConnected 1"));
 			NetProbe probe = view.GetComponent<NetProbe>();
 			probe.state = 7;
-			Wait(() => client.Saw("state 7"));
+			Play.WaitReal(() => client.Saw("state 7"));
 			view.SetScope(Network.connections[0], false);
 			probe.state = 8;
 			Stopwatch clock = Stopwatch.StartNew();
@@ -103,70 +99,17 @@ public class NetworkTests
 			Assert.True(clock.Elapsed.TotalSeconds > 0.25);    // connected, the loop keeps to the wall clock
 			view.SetScope(Network.connections[0], true);
 			probe.state = 9;
-			Wait(() => client.Saw("state 9"));
+			Play.WaitReal(() => client.Saw("state 9"));
 			Assert.False(client.Saw("state 8"));
 		}
 	}
 
-	// Frames until the condition holds (in real time: the loop only keeps to the clock while connected).
-	static void Wait(Func<bool> condition, double seconds = 20)
+	// The other peer's process (NetPeer) started with one of its commands.
+	static PeerProcess Peer(string command)
 	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
-			Engine.Frame();
-			if (Network.peerType == NetworkPeerType.Disconnected)
-				Thread.Sleep(20);
-		}
-	}
-
-	static int FreePort()
-	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
-	}
-
-	// The other peer's process: takes NetPeer's commands, keeps what it prints.
-	class Peer : IDisposable
-	{
-		readonly Process process;
-		readonly List<string> lines = new List<string>();
-
-		public Peer(string command)
-		{
-			ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
-			start.ArgumentList.Add(typeof(NetPeer).Assembly.Location);
-			start.RedirectStandardInput = true;
-			start.RedirectStandardOutput = true;
-			process = Process.Start(start);
-			process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-			process.BeginOutputReadLine();
-			Send(command);
-		}
-
-		public void Send(string line)
-		{
-			process.StandardInput.WriteLine(line);
-			process.StandardInput.Flush();
-		}
-
-		public bool Saw(string line)
-		{
-			lock (lines)
-				return lines.Contains(line);
-		}
-
-		public void Dispose()
-		{
-			process.StandardInput.Close();
-			if (!process.WaitForExit(5000))
-				process.Kill();
-			process.Dispose();
-		}
+		PeerProcess peer = new PeerProcess(typeof(NetPeer).Assembly.Location);
+		peer.Send(command);
+		return peer;
 	}
 }
 

@@ -1,6 +1,10 @@
 // Starts the game as the host does: its scenes, a fresh PlayerPrefs file, the loop.
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -45,5 +49,74 @@ public static class Play
 			if (go.activeInHierarchy && go.GetComponent<T>() != null)
 				return go.GetComponent<T>();
 		return null;
+	}
+
+	// Frames until the condition holds, in real time (the loop keeps to the clock by itself only while connected).
+	public static void WaitReal(Func<bool> condition, double seconds = 20)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds)
+				throw new TimeoutException("condition not met in " + seconds + " s");
+			Engine.Frame();
+			if (Network.peerType == NetworkPeerType.Disconnected)
+				System.Threading.Thread.Sleep(20);
+		}
+	}
+
+	public static int FreePort()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}
+
+// Another peer: one of our programs in a process of its own, driven through its stdin; keeps what it prints.
+// Ends when its stdin closes.
+public class PeerProcess : IDisposable
+{
+	readonly Process process;
+	readonly List<string> lines = new List<string>();
+
+	public PeerProcess(string assembly, params string[] args)
+	{
+		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
+		start.ArgumentList.Add(assembly);
+		foreach (string arg in args)
+			start.ArgumentList.Add(arg);
+		start.RedirectStandardInput = true;
+		start.RedirectStandardOutput = true;
+		process = Process.Start(start);
+		process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+		process.BeginOutputReadLine();
+	}
+
+	public void Send(string line)
+	{
+		process.StandardInput.WriteLine(line);
+		process.StandardInput.Flush();
+	}
+
+	public bool Saw(string line)
+	{
+		lock (lines)
+			return lines.Contains(line);
+	}
+
+	public void WaitFor(string line, double seconds = 20)
+	{
+		Play.WaitReal(() => Saw(line), seconds);
+	}
+
+	public void Dispose()
+	{
+		process.StandardInput.Close();
+		if (!process.WaitForExit(5000))
+			process.Kill();
+		process.Dispose();
 	}
 }
