@@ -84,7 +84,7 @@ public static class HostSettings
 // Typed commands: what a player's fingers do.
 public static class Commands
 {
-	public const string Help = "commands: press Component.Method [arg] | click <button object> | tap <gui button text> | type <object> <text> | touch x y [x y] | release | key <KeyCode> | join <ip> <port> | wait <seconds> | show | quit";
+	public const string Help = "commands: press Component.Method [arg] | click <button object> | tap <gui button text> | type <object> <text> | touch x y [x y] | release | key <KeyCode> | join <ip> <port> | throw <1 frag|2 stun> <x> <z> | move <x> <z> | shoot <bot> | wait <seconds> | show | quit";
 
 	public static string Run(string line, ScreenPrinter printer)
 	{
@@ -137,6 +137,42 @@ public static class Commands
 					return Help;
 				GameObject.FindGameObjectWithTag("Multiplayer Manager").GetComponent<MultiplayerManager>().JoinServer(address[0], int.Parse(address[1]));
 				break;
+			case "throw":
+				// the grenade button of the player's weapon (not in this code): the level's networked grenade to x, z
+				string[] to = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				MultiplayerManager manager = GameObject.FindGameObjectWithTag("Multiplayer Manager").GetComponent<MultiplayerManager>();
+				foreach (GameObject go in Engine.Objects)
+				{
+					Grenade grenade = go.GetComponent<Grenade>();
+					if (to.Length == 3 && grenade != null && grenade.multiplayer && !go.activeInHierarchy && grenade.type == int.Parse(to[0]))
+					{
+						Network.Instantiate(grenade, new Vector3(Number(to[1]), 0, Number(to[2])), Quaternion.identity, grenade.type == 1 ? manager.grenadeGroup : manager.stunGroup);
+						break;
+					}
+				}
+				break;
+			case "move":
+				// the joystick (the player's controller is not in this code): this peer's networked player to x, z
+				string[] xz = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				GameObject body = null;
+				foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player"))
+					if (player.GetComponent<NetworkView>() != null && player.GetComponent<NetworkView>().isMine)
+						body = player;
+				if (body == null || xz.Length != 2)
+					return "no player";
+				body.transform.position = new Vector3(Number(xz[0]), body.transform.position.y, Number(xz[1]));
+				break;
+			case "shoot":
+				// the fire button aimed at a co-op bot that is in play (the weapon is not in this code): the hit here and on
+				// the other peers, as the grenade does
+				MultiplayerManager coop = GameObject.FindGameObjectWithTag("Multiplayer Manager").GetComponent<MultiplayerManager>();
+				MPAI bot = int.TryParse(rest, out int id) && id >= 0 && id < coop.mpAI.Length ? coop.mpAI[id] : null;
+				if (bot == null || !bot.isActive || bot.health <= 0)
+					return "no bot " + rest;
+				bot.GetHit(100, 0);
+				coop.nView.RPC("DamageAI", RPCMode.Others, id, 100f, 0f);
+				Engine.Frame();
+				return "kills: " + coop.coopKills;
 			case "wait":
 				// game time keeps to the clock, as on a device, so downloads and the network answer within it
 				System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();

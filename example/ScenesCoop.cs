@@ -179,7 +179,7 @@ public static partial class Scenes
 		Controller<CoopBet>(cops, robbers);
 	}
 
-	// Two teams' spawn points 40 m apart across open ground, the player prefab of each, the menu panels off.
+	// Two teams' spawn points 40 m apart across open ground, the player prefab of each, the menu panels off, the grenades.
 	static void BuildTdm()
 	{
 		BuildChat();
@@ -201,10 +201,12 @@ public static partial class Scenes
 		tdm.mainPanel = Make("mainPanel", tdm.transform, false);
 		tdm.copsTeamButton = Make<Button>("copsTeamButton", tdm.mainPanel.transform);
 		tdm.copsTeamButton.onClick.AddListener(() => tdm.SelectTeam(1));
+		tdm.copsTeamButton.onClick.AddListener(tdm.UpdateInactivity);
 		tdm.copsTeamButtonText = Make<Text>("copsTeamButtonText", tdm.copsTeamButton.transform);
 		tdm.copsTeamButtonText.text = "Cops";
 		tdm.robbersTeamButton = Make<Button>("robbersTeamButton", tdm.mainPanel.transform);
 		tdm.robbersTeamButton.onClick.AddListener(() => tdm.SelectTeam(2));
+		tdm.robbersTeamButton.onClick.AddListener(tdm.UpdateInactivity);
 		tdm.robbersTeamButtonText = Make<Text>("robbersTeamButtonText", tdm.robbersTeamButton.transform);
 		tdm.robbersTeamButtonText.text = "Robbers";
 		tdm.selectTeamText = Make<Text>("selectTeamText", tdm.mainPanel.transform);
@@ -219,6 +221,22 @@ public static partial class Scenes
 		tdm.timeOutPanel = Make("timeOutPanel", tdm.transform, false);
 		tdm.startMessage = Make("startMessage", tdm.transform, false);
 		Fill(tdm);
+		TdmGrenade("MP Grenade", 1);
+		TdmGrenade("MP Stun Grenade", 2);
+	}
+
+	// A networked grenade as a player's throw would instantiate it (type 1 frag, 2 stun), with its explosion and smoke.
+	static void TdmGrenade(string name, int type)
+	{
+		Grenade grenade = Engine.Prefab(name).AddComponent<Grenade>();
+		grenade.type = type;
+		grenade.multiplayer = true;
+		grenade.gameObject.AddComponent<NetworkView>();
+		grenade.audio = grenade.gameObject.AddComponent<AudioSource>();
+		grenade.explosionPrefab = Engine.Prefab(name + " explosion").transform;
+		grenade.explosionPrefab.gameObject.AddComponent<AudioSource>();
+		grenade.grenadeSmoke = Engine.Prefab(name + " smoke").transform;
+		Fill(grenade);
 	}
 
 	// The level's controller, handed both sides, and the "Chat" object.

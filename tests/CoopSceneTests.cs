@@ -49,7 +49,7 @@ public class CoopSceneTests
 		return (MonoBehaviour)typeof(MultiplayerManager).GetField(field).GetValue(manager);
 	}
 
-	// Disconnected, each intro runs to where it waits for the other players.
+	// Disconnected, each intro waits for the other players, and at its end (unconnected) goes to the main menu with a warning.
 	[Theory, MemberData(nameof(MissionsAndTeams))]
 	public void ACoopLevelSwitchesOnTheSideOfTheManagersTeam(int mission, Teams team)
 	{
@@ -66,8 +66,9 @@ public class CoopSceneTests
 		MPAI[] mates = (MPAI[])script.GetType().GetField(team == Teams.ROBBER ? "RobberAI" : "SWATAI")?.GetValue(script) ?? new MPAI[0];
 		Assert.All(mates, Assert.NotNull);
 
-		Engine.Run(9);
 		Assert.Contains(Engine.GuiDraws, d => d.kind == "label" && d.text == "Please wait for all players");
+		Play.Until(() => Application.loadedLevel == Scenes.MainMenu, 9);
+		Assert.True(manager.mpUiWarnings.warnings[1].activeSelf);
 		Assert.Empty(errors);
 	}
 

@@ -185,6 +185,9 @@ namespace UnityEngine
         public static bool isServer => peerType == NetworkPeerType.Server;
         public static bool isClient => peerType == NetworkPeerType.Client;
 
+        // While false, what arrives waits in the queue (a game turns it off across a level load).
+        public static bool isMessageQueueRunning { get; set; } = true;
+
         // This peer.
         public static NetworkPlayer player { get; internal set; } = new NetworkPlayer(0, "127.0.0.1", 0);
 
@@ -363,7 +366,7 @@ namespace UnityEngine
             if (due > now)
                 Thread.Sleep(TimeSpan.FromSeconds(due - now));
             due = Math.Max(due, now) + 0.02;
-            while (arrivals.TryDequeue(out Arrival a))
+            while (isMessageQueueRunning && arrivals.TryDequeue(out Arrival a))
                 if (a.session != session && a.accepted)
                     a.link.outgoing.CompleteAdding();   // came as the server closed
                 else if (a.session == session)
@@ -384,6 +387,7 @@ namespace UnityEngine
         internal static void ResetState()
         {
             Close();
+            isMessageQueueRunning = true;
             lastPlayer = 0;
             lastViewId = 0;
             sceneBuild = null;

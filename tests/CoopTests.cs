@@ -1,0 +1,248 @@
+// MultiplayerManager's co-op missions: the server in this process with each mission's level script (its clients' RPCs run
+// as the server gets them), and one real client, the host program (Host.dll) in another process, through a mission.
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class CoopTests
+{
+	// Bank, cops: the level starts once every player has seen the intro and has the bots; the first robbers come in, each
+	// kill brings the next ones, the player at the stairs the ones upstairs, and the fifteenth kill passes the mission.
+	[Fact]
+	public void BankCopsStartWhenEveryPlayerIsReadyAndPassAtTheLastKill()
+	{
+		NetworkPlayer ann = Client(1), bob = Client(2);
+		MultiplayerManager manager = HostMission(1, Teams.SWAT, ann, bob);
+		MPBankRobberyCOP cop = manager.bankRobberyCop;
+		for (int i = 0; i < 15; i++)
+			Assert.Same(cop.Robbers[i], cop.RobberAI[i].transform.parent);
+
+		Receive(manager, "PlayerReady", 1, "Ann", ann, 2);
+		Receive(manager, "PlayerReady", 1, "Ann", ann, 3);
+		Receive(manager, "PlayerReady", 1, "Bob", bob, 2);
+		Play.Until(() => cop.currentEvent == 2, 5);
+		Engine.Run(0.1f);
+		Assert.Equal(2, cop.currentEvent);      // Bob's bots are not there yet
+		Receive(manager, "PlayerReady", 1, "Bob", bob, 3);
+		Engine.Frame();
+		Assert.Equal(0, manager.timeUntilAutostart);
+		Assert.True(cop.RobberAI[4].isActive && !cop.RobberAI[5].isActive);
+
+		KillUntil(manager, () => cop.currentEvent == 6 && manager.coopKills == 8);
+		Receive(manager, "ChangeEvent", 1337);
+		KillUntil(manager, () => cop.missionPassedPanel.activeSelf);
+		Assert.Equal(15, manager.coopKills);
+	}
+
+	// Casino, cops: nobody reports, the count runs out and the level starts anyway.
+	[Fact]
+	public void CasinoCopsStartWhenTheCountRunsOut()
+	{
+		MultiplayerManager manager = HostMission(2, Teams.SWAT, Client(1));
+		MPCasinoRobberyCOP cop = manager.casinoRobberyCop;
+		manager.timeUntilAutostart = 1;
+		Play.Until(() => cop.RobberAI[0].isActive, 5);
+		Assert.Equal(0, manager.timeUntilAutostart);
+
+		KillUntil(manager, () => cop.currentEvent == 8);
+		Receive(manager, "ChangeEvent", 1337);
+		KillUntil(manager, () => cop.missionPassedPanel.activeSelf);
+	}
+
+	// City, robbers: a robber walks into the store and the robbery starts on the server; the twenty jewels stolen bring the
+	// assault and the SWATS; the robbers' run up the street to their car brings in the rest.
+	[Fact]
+	public void CityRobbersStealTheJewelsAndFightTheirWayOut()
+	{
+		MultiplayerManager manager = HostMission(3, Teams.ROBBER, Client(1));
+		MPCityRobberyROBBER robber = manager.cityRobberyRobber;
+		Receive(manager, "StartJewelryRobbery");
+		Assert.True(robber.robbing && robber.currentEvent == 5 && robber.stealButtonId != null);
+		for (int i = 0; i < 20; i++)
+			Receive(manager, "StealJewelryI");
+		Engine.Frame();
+		Assert.True(robber.SWATAI[0].isActive);
+		Assert.False(robber.robbing);
+
+		// the events that wait for the player at a place, and the event each place sets
+		foreach (int[] place in new[] { new[] { 9, 1337 }, new[] { 11, 1338 }, new[] { 13, 1339 }, new[] { 14, 13391 }, new[] { 15, 13392 } })
+		{
+			KillUntil(manager, () => robber.currentEvent == place[0]);
+			Receive(manager, "ChangeEvent", place[1]);
+		}
+		KillUntil(manager, () => robber.missionPassedPanel.activeSelf);
+		Assert.Equal(15, manager.coopKills);
+	}
+
+	// Museum, cops: the robbers in each room come in as the player goes through the museum.
+	[Fact]
+	public void MuseumCopsClearTheRoomsAsTheyGoIn()
+	{
+		NetworkPlayer ann = Client(1);
+		MultiplayerManager manager = HostMission(4, Teams.SWAT, ann);
+		MPMuseumRobberyCOP cop = manager.museumRobberyCop;
+		Ready(manager, "Ann", ann);
+		// the events that wait for the player in a room, and the event each room sets
+		foreach (int[] room in new[] { new[] { 5, 1000 }, new[] { 6, 1001 }, new[] { 7, 1002 } })
+		{
+			KillUntil(manager, () => cop.currentEvent == room[0]);
+			Receive(manager, "ChangeEvent", room[1]);
+		}
+		KillUntil(manager, () => cop.missionPassedPanel.activeSelf);
+	}
+
+	// Bank 2, cops: a bot that sees a player the server gave it takes it as its enemy and shoots; a player hit to 0
+	// spectates. The seventeenth kill passes the mission.
+	[Fact]
+	public void Bank2BotsHuntThePlayersAndTheCopsPassAtTheLastKill()
+	{
+		NetworkPlayer ann = Client(1);
+		MultiplayerManager manager = HostMission(5, Teams.SWAT, ann);
+		MPBankRobbery2COP cop = manager.bankRobbery2Cop;
+		Ready(manager, "Ann", ann);
+		Play.Until(() => cop.currentEvent == 5, 8);
+		manager.SpawnPlayer();      // a player (here the server's own), as a client's comes to the server
+		MPPlayerSettings player = cop.Player.GetComponent<MPPlayerSettings>();
+		Play.Until(() => player.currentHealth < 100, 10);
+		Assert.All(cop.RobberAI, ai => Assert.Same(player.gameObject, ai.Enemies[0]));
+		manager.DamagePlayer(Network.player, player.currentHealth);
+		Assert.True(player.GetComponent<PlayerController>().spectatePlayer);
+
+		KillUntil(manager, () => cop.currentEvent == 6 && manager.coopKills >= 4);
+		Receive(manager, "ChangeEvent", 1337);
+		KillUntil(manager, () => cop.missionPassedPanel.activeSelf);
+		Assert.Equal(17, manager.coopKills);
+	}
+
+	// Bet center, robbers: the glass a robber cracked cracks on the server, the second door opens, the safe unlocks.
+	[Fact]
+	public void BetRobbersCrackTheGlassOpenTheDoorAndUnlockTheSafe()
+	{
+		MultiplayerManager manager = HostMission(6, Teams.ROBBER, Client(1));
+		MPBetRobberyROBBER robber = manager.betRobberyRobber;
+		robber.currentEvent = 4;    // started
+		Receive(manager, "CrackBetGlassDoor");
+		Assert.Equal(5, robber.currentEvent);
+		Assert.True(robber.firstDoorBroken.activeSelf && !robber.firstDoor.activeSelf);
+		Receive(manager, "OpenSecondDoor");
+		Engine.Frame();
+		Assert.Equal(7, robber.currentEvent);
+		Receive(manager, "StartUnlockingI");
+		Assert.Equal(8, robber.currentEvent);
+	}
+
+	// The robbers rob while one of them is in the safe.
+	[Fact]
+	public void TheRobbersRobWhileAnyOfThemIsInTheSafe()
+	{
+		MultiplayerManager manager = HostMission(1, Teams.ROBBER, Client(1), Client(2));
+		MPBankRobberyROBBER robber = manager.bankRobberyRobber;
+		Receive(manager, "OnPlayerEnterSafe");
+		Receive(manager, "OnPlayerEnterSafe");
+		Receive(manager, "OnPlayerExitSafe");
+		Assert.True(robber.robbing);
+		Receive(manager, "OnPlayerExitSafe");
+		Assert.False(robber.robbing);
+	}
+
+	// A real client (the host program) through the bank as a cop: the intro, the start, its kills counted on both, its walk
+	// to the stairs, the mission passed on both, and back in the lobby.
+	[Fact]
+	public void AClientPlaysTheBankThroughToTheLobby()
+	{
+		Play.ToMainMenu();
+		MultiplayerManager manager = Play.Get<MultiplayerManager>();
+		manager.port = Play.FreePort();
+		Play.Get<MainMenu>().UpdateMenu(11);
+		Play.Get<MainMenu>().BeginHost();
+		using (PeerProcess ann = new PeerProcess(typeof(Program).Assembly.Location, "--prefs", Path.GetTempFileName(), "--master", "http://127.0.0.1:1/"))
+		{
+			foreach (string line in new[] { "wait 7", "type mpName Ann", "press MainMenu.UpdateMenu 13", "join 127.0.0.1 " + manager.port })
+				ann.Send(line);
+			Play.WaitReal(() => manager.gamePlayers == "Ann", 30);
+			ann.Send("press Lobby.IamReady");
+			Play.WaitReal(() => manager.bankRobberyCop != null);
+			MPBankRobberyCOP cop = manager.bankRobberyCop;
+			ann.WaitFor("label: Please wait for all players / 30 seconds until the game will automatically start");
+			Play.WaitReal(() => cop.currentEvent == 5);      // started; the first robbers in play
+
+			float lastShot = 0;
+			bool upstairs = false;
+			Play.WaitReal(() =>
+			{
+				if (cop.currentEvent == 6 && manager.coopKills >= 7 && !upstairs)
+				{
+					upstairs = true;
+					ann.Send("move 0 18");
+				}
+				MPAI bot = Array.Find(manager.mpAI, ai => ai != null && ai.isActive && ai.health > 0);
+				if (bot != null && Time.time - lastShot > 0.5f)
+				{
+					lastShot = Time.time;
+					ann.Send("shoot " + bot.id);
+				}
+				return cop.missionPassedPanel.activeSelf;
+			}, 40);
+			Assert.Equal(15, manager.coopKills);
+			ann.WaitFor("kills: 15");
+			ann.WaitFor("on: missionPassedPanel");
+
+			Play.WaitReal(() => Application.loadedLevel == Scenes.Lobby && manager.playersList.Count == 1, 10);    // she registered again
+			Assert.Equal(0, manager.coopKills);
+			Assert.False(manager.playersList[0].ready);
+		}
+	}
+
+	// Co-op hosted from the menu on a free port; the players registered in the lobby and ready for the mission and team;
+	// its level up with its bots made.
+	static MultiplayerManager HostMission(int mission, Teams team, params NetworkPlayer[] players)
+	{
+		Play.ToMainMenu();
+		MultiplayerManager manager = Play.Get<MultiplayerManager>();
+		manager.port = Play.FreePort();
+		Play.Get<MainMenu>().UpdateMenu(11);
+		Play.Get<MainMenu>().BeginHost();
+		Engine.Frame();
+		foreach (NetworkPlayer player in players)
+			Receive(manager, "RegisterPlayer", "Player " + player, player);
+		Receive(manager, "Client_UpdateGameInfo", "-", mission, team == Teams.ROBBER ? 2 : 1, "Player 1");
+		foreach (NetworkPlayer player in players)
+			Receive(manager, "PlayerReady", 1, "Player " + player, player, 1);
+		Engine.Run(0.06f);
+		return manager;
+	}
+
+	// A client's intro is done and it has the bots: the level starts once the server's intro is done too.
+	static void Ready(MultiplayerManager manager, string name, NetworkPlayer player)
+	{
+		Receive(manager, "PlayerReady", 1, name, player, 2);
+		Receive(manager, "PlayerReady", 1, name, player, 3);
+	}
+
+	// The players shoot the bots in play, one hit a frame, as their hits come to the server, until the condition holds.
+	static void KillUntil(MultiplayerManager manager, Func<bool> condition)
+	{
+		Play.Until(() =>
+		{
+			MPAI bot = Array.Find(manager.mpAI, ai => ai != null && ai.isActive && ai.health > 0);
+			if (!condition() && bot != null)
+				Receive(manager, "DamageAI", bot.id, 100f, 0f);
+			return condition();
+		}, 15);
+	}
+
+	// An RPC from a client as the server runs it.
+	static void Receive(MultiplayerManager manager, string rpc, params object[] args)
+	{
+		manager.nView.RPC(rpc, RPCMode.Server, args);
+	}
+
+	// A client as the server knows it (the stand-in makes them only as clients connect).
+	static NetworkPlayer Client(int index)
+	{
+		return (NetworkPlayer)Activator.CreateInstance(typeof(NetworkPlayer), BindingFlags.Instance | BindingFlags.NonPublic, null,
+			new object[] { index, "127.0.0.1", 50000 + index }, null);
+	}
+}
