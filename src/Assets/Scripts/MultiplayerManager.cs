@@ -243,7 +243,7 @@ public class MultiplayerManager : MonoBehaviour {
 	// later the server takes everyone back
 	public void RestartTheServer(int type)
 	{
-		((dynamic)CoopLevel()).missionPassedPanel.SetActive(true);
+		((GameObject)LevelField(CoopLevel(), "missionPassedPanel")).SetActive(true);
 		if(Network.isServer)
 		{
 			coopRestartLevel = type;
@@ -256,7 +256,7 @@ public class MultiplayerManager : MonoBehaviour {
 	{
 		Transform spawn = spawnLocations[Random.Range(0, spawnLocations.Length)].transform;
 		Transform player = (Transform)Network.Instantiate(playerPrefab, spawn.position, spawn.rotation, 0);
-		((dynamic)CoopLevel()).Player = player.gameObject;
+		SetLevelField(CoopLevel(), "Player", player.gameObject);
 	}
 
 	// The co-op level on this peer. The server sets it up, counts down to the autostart (on every peer), starts it, gives
@@ -273,7 +273,6 @@ public class MultiplayerManager : MonoBehaviour {
 		{
 			return;
 		}
-		dynamic script = level;
 		if(level != coopLevel)
 		{
 			coopLevel = level;
@@ -284,7 +283,7 @@ public class MultiplayerManager : MonoBehaviour {
 			timeUntilAutostart = coopAutostart;
 			coopCountAt = Time.time + 1;
 			nView.RPC("UpdateAutostart", RPCMode.Others, timeUntilAutostart);
-			script.CreateMultiplayerAI();
+			level.GetType().GetMethod("CreateMultiplayerAI").Invoke(level, null);
 		}
 		if(!coopStarted && Time.time >= coopCountAt && timeUntilAutostart > 0)
 		{
@@ -298,7 +297,7 @@ public class MultiplayerManager : MonoBehaviour {
 			coopStarted = true;
 			matchStarted = true;
 			nView.RPC("StartCoopLevel", RPCMode.AllBuffered);
-			script.EnableAI(1);
+			level.GetType().GetMethod("EnableAI").Invoke(level, new object[] { 1 });
 		}
 		if(coopStarted)
 		{
@@ -337,10 +336,21 @@ public class MultiplayerManager : MonoBehaviour {
 		return levels[mission - 1];
 	}
 
+	// The twelve level scripts share these members by name, not through a type
+	object LevelField(MonoBehaviour level, string field)
+	{
+		return level.GetType().GetField(field).GetValue(level);
+	}
+
+	void SetLevelField(MonoBehaviour level, string field, object value)
+	{
+		level.GetType().GetField(field).SetValue(level, value);
+	}
+
 	// A level script waits for the server with its next event far ahead once its intro is done
 	bool Waiting(MonoBehaviour level)
 	{
-		return ((dynamic)level).nextEventIn > Time.time + 1000;
+		return (float)LevelField(level, "nextEventIn") > Time.time + 1000;
 	}
 
 	// That peer's player (the owner of its NetworkView)
@@ -735,14 +745,14 @@ public class MultiplayerManager : MonoBehaviour {
 	[RPC]
 	void ChangeEvent(int currentEvent)
 	{
-		((dynamic)CoopLevel()).currentEvent = currentEvent;
+		SetLevelField(CoopLevel(), "currentEvent", currentEvent);
 	}
 
 	// From the server: the bots of that event come in
 	[RPC]
 	void EnableAIRPC(int tmpEvent)
 	{
-		((dynamic)CoopLevel()).EnableAI(tmpEvent);
+		CoopLevel().GetType().GetMethod("EnableAI").Invoke(CoopLevel(), new object[] { tmpEvent });
 	}
 
 	// From a player's peer (its weapon or grenade hit the bot there): the hit on the others; a bot of the other team that
@@ -776,13 +786,13 @@ public class MultiplayerManager : MonoBehaviour {
 		{
 			SpawnPlayer();
 		}
-		((dynamic)level).nextEventIn = Time.time;
+		SetLevelField(level, "nextEventIn", Time.time);
 	}
 
 	[RPC]
 	void SetRobbing(int robbing)
 	{
-		((dynamic)CoopLevel()).robbing = robbing == 1;
+		SetLevelField(CoopLevel(), "robbing", robbing == 1);
 	}
 
 	[RPC]
