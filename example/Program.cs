@@ -152,11 +152,11 @@ public static class Commands
 				}
 				break;
 			case "move":
-				// the joystick (the player's controller is not in this code): this peer's networked player to x, z
+				// the joystick (the player's controller is not in this code): this peer's player to x, z
 				string[] xz = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 				GameObject body = null;
 				foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player"))
-					if (player.GetComponent<NetworkView>() != null && player.GetComponent<NetworkView>().isMine)
+					if (player.GetComponent<NetworkView>() == null || player.GetComponent<NetworkView>().isMine)
 						body = player;
 				if (body == null || xz.Length != 2)
 					return "no player";
