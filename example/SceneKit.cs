@@ -84,4 +84,52 @@ public static class SceneKit
 			return Make(name, parent).AddComponent(type);
 		return null;
 	}
+
+	// A body the ray casts hit: a sphere of radius 0.5 a metre up, within the height of a man.
+	public static void Body(GameObject go)
+	{
+		CapsuleCollider body = go.AddComponent<CapsuleCollider>();
+		body.center = new Vector3(0, 1, 0);
+		body.radius = 0.5f;
+	}
+
+	// Sets a field the scripts of a kind share by name, not through a type.
+	public static void SetField(object script, string field, object value)
+	{
+		script.GetType().GetField(field).SetValue(script, value);
+	}
+}
+
+// One team's side of a level: the object its places are made under, by name.
+public class SceneSide
+{
+	protected GameObject holder;
+
+	public Transform Spot(string name, Vector3 at)
+	{
+		Transform spot = SceneKit.Make(name, holder.transform).transform;
+		spot.position = at;
+		return spot;
+	}
+
+	public Transform[] Spots(string field, params Vector3[] places)
+	{
+		Transform[] spots = new Transform[places.Length];
+		for (int i = 0; i < places.Length; i++)
+			spots[i] = Spot(field + " " + i, places[i]);
+		return spots;
+	}
+
+	// SWAT trucks, off until the script sends them in, in a row from the first one's place.
+	public GameObject[] Trucks(int count, Vector3 first, Vector3 step, float yaw)
+	{
+		GameObject[] trucks = new GameObject[count];
+		for (int i = 0; i < count; i++)
+		{
+			trucks[i] = Spot("swatTrucks " + i, first + step * i).gameObject;
+			trucks[i].transform.eulerAngles = new Vector3(0, yaw, 0);
+			trucks[i].SetActive(false);
+		}
+		return trucks;
+	}
 }

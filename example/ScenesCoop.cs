@@ -221,22 +221,8 @@ public static partial class Scenes
 		tdm.timeOutPanel = Make("timeOutPanel", tdm.transform, false);
 		tdm.startMessage = Make("startMessage", tdm.transform, false);
 		Fill(tdm);
-		TdmGrenade("MP Grenade", 1);
-		TdmGrenade("MP Stun Grenade", 2);
-	}
-
-	// A networked grenade as a player's throw would instantiate it (type 1 frag, 2 stun), with its explosion and smoke.
-	static void TdmGrenade(string name, int type)
-	{
-		Grenade grenade = Engine.Prefab(name).AddComponent<Grenade>();
-		grenade.type = type;
-		grenade.multiplayer = true;
-		grenade.gameObject.AddComponent<NetworkView>();
-		grenade.audio = grenade.gameObject.AddComponent<AudioSource>();
-		grenade.explosionPrefab = Engine.Prefab(name + " explosion").transform;
-		grenade.explosionPrefab.gameObject.AddComponent<AudioSource>();
-		grenade.grenadeSmoke = Engine.Prefab(name + " smoke").transform;
-		Fill(grenade);
+		Grenade("MP Grenade", 1, true);
+		Grenade("MP Stun Grenade", 2, true);
 	}
 
 	// The level's controller, handed both sides, and the "Chat" object.
@@ -244,19 +230,19 @@ public static partial class Scenes
 	{
 		BuildChat();
 		T controller = Make<T>(typeof(T).Name);
-		CoopSide.Set(controller, "copMission", cops.mission);
-		CoopSide.Set(controller, "copsUI", cops.ui);
-		CoopSide.Set(controller, "copSettings", cops.settings);
-		CoopSide.Set(controller, "robberMission", robbers.mission);
-		CoopSide.Set(controller, "robbersUI", robbers.ui);
-		CoopSide.Set(controller, "robberSettings", robbers.settings);
+		SetField(controller, "copMission", cops.mission);
+		SetField(controller, "copsUI", cops.ui);
+		SetField(controller, "copSettings", cops.settings);
+		SetField(controller, "robberMission", robbers.mission);
+		SetField(controller, "robbersUI", robbers.ui);
+		SetField(controller, "robberSettings", robbers.settings);
 	}
 
 	// Placeholders for the rest of a level script's art; the player it follows is the one MultiplayerManager spawns.
 	static void Finish(MonoBehaviour script)
 	{
 		Fill(script);
-		CoopSide.Set(script, "Player", null);
+		SetField(script, "Player", null);
 	}
 
 	// The networked player: a body the bots' rays hit, its NetworkView and health, its controller and HUD.
@@ -269,7 +255,7 @@ public static partial class Scenes
 		PlayerController controller = player.AddComponent<PlayerController>();
 		controller.playerHud = Make<PlayerHud>("playerHud", player.transform);
 		controller.playerHud.bigInfoText = Make<Text>("bigInfoText", controller.playerHud.transform);
-		CoopBody(player);
+		Body(player);
 		player.AddComponent<AudioSource>();
 		Fill(controller);
 		return player.transform;
@@ -285,7 +271,7 @@ public static partial class Scenes
 		mpai.animation = Clips(go, "BOT_Idle", 2f, "BOT_Run", 0.8f, "BOT_Fire", 0.2f, "BOT_Hit", 0.4f, "BOT_Die", 1.2f);
 		mpai.audio = go.AddComponent<AudioSource>();
 		mpai.navAgent = go.AddComponent<NavMeshAgent>();
-		CoopBody(go);
+		Body(go);
 		Fill(mpai);
 		// found in play: Fill would hand them placeholders
 		mpai.Enemy = null;
@@ -294,17 +280,9 @@ public static partial class Scenes
 		return mpai;
 	}
 
-	// A body the ray casts hit: a sphere of radius 0.5 a metre up, within the height of a man.
-	static void CoopBody(GameObject go)
-	{
-		CapsuleCollider body = go.AddComponent<CapsuleCollider>();
-		body.center = new Vector3(0, 1, 0);
-		body.radius = 0.5f;
-	}
-
 	// One team's side of a co-op level: the mission object, the UI and the settings object, all off until the controller
 	// switches them on. The settings hold the LevelSettings, the players' spawn points and the two prefabs.
-	class CoopSide
+	class CoopSide : SceneSide
 	{
 		public readonly GameObject mission, ui, settings;
 		readonly LevelSettings levelSettings;
@@ -313,7 +291,7 @@ public static partial class Scenes
 		public CoopSide(string team, Teams enemy, Vector3 start, float yaw)
 		{
 			this.start = start;
-			mission = Make(team + "Mission", active: false);
+			mission = holder = Make(team + "Mission", active: false);
 			ui = Make(team + "sUI", active: false);
 			settings = Make(team + "Settings", active: false);
 			levelSettings = settings.AddComponent<LevelSettings>();
@@ -335,13 +313,13 @@ public static partial class Scenes
 		public T Script<T>(Transform[] swats, Transform[] robbers) where T : MonoBehaviour
 		{
 			T script = mission.AddComponent<T>();
-			Set(script, "levelSettings", levelSettings);
-			Set(script, "SWATS", swats);
-			Set(script, "SWATAI", new MPAI[swats.Length]);
+			SetField(script, "levelSettings", levelSettings);
+			SetField(script, "SWATS", swats);
+			SetField(script, "SWATAI", new MPAI[swats.Length]);
 			if (robbers != null)
 			{
-				Set(script, "Robbers", robbers);
-				Set(script, "RobberAI", new MPAI[robbers.Length]);
+				SetField(script, "Robbers", robbers);
+				SetField(script, "RobberAI", new MPAI[robbers.Length]);
 			}
 			foreach (FieldInfo field in typeof(T).GetFields())
 			{
@@ -351,11 +329,11 @@ public static partial class Scenes
 					field.SetValue(script, Make<AudioSource>(field.Name, mission.transform).gameObject);
 			}
 			GameObject pausePanel = Make("pausePanel", ui.transform, false);
-			Set(script, "pausePanel", pausePanel);
-			Set(script, "resumeButton", Make<Button>("resumeButton", pausePanel.transform));
-			Set(script, "disconnectButton", Make<Button>("disconnectButton", pausePanel.transform));
-			Set(script, "gameOverPanel", Make("gameOverPanel", ui.transform, false));
-			Set(script, "missionPassedPanel", Make("missionPassedPanel", ui.transform, false));
+			SetField(script, "pausePanel", pausePanel);
+			SetField(script, "resumeButton", Make<Button>("resumeButton", pausePanel.transform));
+			SetField(script, "disconnectButton", Make<Button>("disconnectButton", pausePanel.transform));
+			SetField(script, "gameOverPanel", Make("gameOverPanel", ui.transform, false));
+			SetField(script, "missionPassedPanel", Make("missionPassedPanel", ui.transform, false));
 			return script;
 		}
 
@@ -396,45 +374,12 @@ public static partial class Scenes
 			return row;
 		}
 
-		// SWAT trucks, off until the script sends them in, in a row from the first one's place.
-		public GameObject[] Trucks(int count, Vector3 first, Vector3 step, float yaw)
-		{
-			GameObject[] trucks = new GameObject[count];
-			for (int i = 0; i < count; i++)
-			{
-				trucks[i] = Spot("swatTrucks " + i, first + step * i).gameObject;
-				trucks[i].transform.eulerAngles = new Vector3(0, yaw, 0);
-				trucks[i].SetActive(false);
-			}
-			return trucks;
-		}
-
 		// A world-space prompt with its button, off until the script shows it.
 		public GameObject Prompt(string name)
 		{
 			TDLBA1 prompt = Make<TDLBA1>(name, mission.transform, false);
 			prompt.theButton = Make<Button>("theButton", prompt.transform);
 			return prompt.gameObject;
-		}
-
-		public Transform Spot(string name, Vector3 at)
-		{
-			Transform spot = Make(name, mission.transform).transform;
-			spot.position = at;
-			return spot;
-		}
-
-		public Transform[] Spots(string field, params Vector3[] places)
-		{
-			Transform[] spots = new Transform[places.Length];
-			for (int i = 0; i < places.Length; i++)
-				spots[i] = Spot(field + " " + i, places[i]);
-			return spots;
-		}
-
-		public static void Set(object script, string field, object value)
-		{
-			script.GetType().GetField(field).SetValue(script, value);
 		}
 	}
 }

@@ -112,7 +112,7 @@ public static partial class Scenes
 		GameObject stealButton = Engine.Prefab("stealButton");
 		stealButton.AddComponent<TDLBA>().theButton = Make<Button>("theButton", stealButton.transform);
 		robber.stealButton = stealButton;
-		robber.swatTrucks = Trucks(robbers, 3, new Vector3(130, 0, -53.7f), new Vector3(20, 0, 0), 270f);
+		robber.swatTrucks = robbers.Trucks(3, new Vector3(130, 0, -53.7f), new Vector3(20, 0, 0), 270f);
 		robber.checkpoint1 = robbers.Spot("checkpoint1", new Vector3(25, 0, -65));
 		Fill(robber);
 
@@ -193,7 +193,7 @@ public static partial class Scenes
 		robber.checkpoint1 = robbers.Spot("checkpoint1", new Vector3(0, 0, -5));
 		robber.checkpoint2 = robbers.Spot("checkpoint2", new Vector3(10, 0, 0));
 		robber.checkpoint3 = robbers.Spot("checkpoint3", new Vector3(25, 0, 0));
-		robber.swatTrucks = Trucks(robbers, 4, new Vector3(-49.6f, 0, 40), new Vector3(73.1f, 0, 0), 180f);
+		robber.swatTrucks = robbers.Trucks(4, new Vector3(-49.6f, 0, 40), new Vector3(73.1f, 0, 0), 180f);
 		Fill(robber);
 
 		betCenter.copMission = cops.root;
@@ -218,19 +218,6 @@ public static partial class Scenes
 		}
 	}
 
-	// SWAT trucks, off until the script sends them in, in a row from the first one's place.
-	static GameObject[] Trucks(Side side, int count, Vector3 first, Vector3 step, float yaw)
-	{
-		GameObject[] trucks = new GameObject[count];
-		for (int i = 0; i < count; i++)
-		{
-			trucks[i] = side.Spot("swatTrucks " + i, first + step * i).gameObject;
-			trucks[i].transform.eulerAngles = new Vector3(0, yaw, 0);
-			trucks[i].SetActive(false);
-		}
-		return trucks;
-	}
-
 	// The blood the scripts spill, with its splash sound.
 	static Transform Blood()
 	{
@@ -240,11 +227,15 @@ public static partial class Scenes
 		return blood.transform;
 	}
 
-	// A grenade as the player's throw would instantiate it (type 1 frag, 2 stun), with its explosion and smoke.
-	static void Grenade(string name, int type)
+	// A grenade as the player's throw would instantiate it (type 1 frag, 2 stun), with its explosion and smoke; a networked
+	// one in multiplayer.
+	static void Grenade(string name, int type, bool multiplayer = false)
 	{
 		Grenade grenade = Engine.Prefab(name).AddComponent<Grenade>();
 		grenade.type = type;
+		grenade.multiplayer = multiplayer;
+		if (multiplayer)
+			grenade.gameObject.AddComponent<NetworkView>();
 		grenade.audio = grenade.gameObject.AddComponent<AudioSource>();
 		grenade.explosionPrefab = Engine.Prefab(name + " explosion").transform;
 		grenade.explosionPrefab.gameObject.AddComponent<AudioSource>();
@@ -252,17 +243,9 @@ public static partial class Scenes
 		Fill(grenade);
 	}
 
-	// A body the ray casts hit: a sphere of radius 0.5 a metre up, within the height of a man.
-	static void Body(GameObject go)
-	{
-		CapsuleCollider body = go.AddComponent<CapsuleCollider>();
-		body.center = new Vector3(0, 1, 0);
-		body.radius = 0.5f;
-	}
-
 	// One team's side of a mission: its object, off until switched on, holding the team script, the player (with the
 	// HUD under the team's UI, else under the side), the player's team mate, the bots and the places the script tests.
-	class Side
+	class Side : SceneSide
 	{
 		public readonly GameObject root;
 		public readonly GameObject player;
@@ -273,7 +256,7 @@ public static partial class Scenes
 		{
 			this.start = start;
 			this.team = team;
-			root = Make(name, active: false);
+			root = holder = Make(name, active: false);
 			player = Make("Player", root.transform, tag: "Player");
 			player.transform.position = start;
 			player.transform.eulerAngles = new Vector3(0, yaw, 0);
@@ -329,11 +312,11 @@ public static partial class Scenes
 		{
 			T script = root.AddComponent<T>();
 			script.enabled = false;
-			Set(script, "Player", player);
-			Set(script, "SWATS", swats);
-			Set(script, "SWATAI", new AI[swats.Length]);
-			Set(script, "Robbers", robbers);
-			Set(script, "RobberAI", new AI[robbers.Length]);
+			SetField(script, "Player", player);
+			SetField(script, "SWATS", swats);
+			SetField(script, "SWATAI", new AI[swats.Length]);
+			SetField(script, "Robbers", robbers);
+			SetField(script, "RobberAI", new AI[robbers.Length]);
 			player.GetComponent<PlayerStats>().maxKills = team == Teams.COP ? robbers.Length : swats.Length;
 			foreach (FieldInfo field in typeof(T).GetFields())
 			{
@@ -343,26 +326,6 @@ public static partial class Scenes
 					field.SetValue(script, Make<AudioSource>(field.Name, root.transform).gameObject);
 			}
 			return script;
-		}
-
-		static void Set(object script, string field, object value)
-		{
-			script.GetType().GetField(field).SetValue(script, value);
-		}
-
-		public Transform Spot(string name, Vector3 at)
-		{
-			Transform spot = Make(name, root.transform).transform;
-			spot.position = at;
-			return spot;
-		}
-
-		public Transform[] Spots(string field, params Vector3[] places)
-		{
-			Transform[] spots = new Transform[places.Length];
-			for (int i = 0; i < places.Length; i++)
-				spots[i] = Spot(field + " " + i, places[i]);
-			return spots;
 		}
 	}
 }
