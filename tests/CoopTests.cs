@@ -13,25 +13,25 @@ public class CoopTests
 	[Fact]
 	public void BankCopsStartWhenEveryPlayerIsReadyAndPassAtTheLastKill()
 	{
-		NetworkPlayer ann = Client(1), bob = Client(2);
+		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2);
 		MultiplayerManager manager = HostMission(1, Teams.SWAT, ann, bob);
 		MPBankRobberyCOP cop = manager.bankRobberyCop;
 		for (int i = 0; i < 15; i++)
 			Assert.Same(cop.Robbers[i], cop.RobberAI[i].transform.parent);
 
-		Receive(manager, "PlayerReady", 1, "Ann", ann, 2);
-		Receive(manager, "PlayerReady", 1, "Ann", ann, 3);
-		Receive(manager, "PlayerReady", 1, "Bob", bob, 2);
+		Play.Receive(manager, "PlayerReady", 1, "Ann", ann, 2);
+		Play.Receive(manager, "PlayerReady", 1, "Ann", ann, 3);
+		Play.Receive(manager, "PlayerReady", 1, "Bob", bob, 2);
 		Play.Until(() => cop.currentEvent == 2, 5);
 		Engine.Run(0.1f);
 		Assert.Equal(2, cop.currentEvent);      // Bob's bots are not there yet
-		Receive(manager, "PlayerReady", 1, "Bob", bob, 3);
+		Play.Receive(manager, "PlayerReady", 1, "Bob", bob, 3);
 		Engine.Frame();
 		Assert.Equal(0, manager.timeUntilAutostart);
 		Assert.True(cop.RobberAI[4].isActive && !cop.RobberAI[5].isActive);
 
 		KillUntil(manager, () => cop.currentEvent == 6 && manager.coopKills == 8);
-		Receive(manager, "ChangeEvent", 1337);
+		Play.Receive(manager, "ChangeEvent", 1337);
 		KillUntil(manager, () => cop.missionPassedPanel.activeSelf);
 		Assert.Equal(15, manager.coopKills);
 	}
@@ -40,14 +40,14 @@ public class CoopTests
 	[Fact]
 	public void CasinoCopsStartWhenTheCountRunsOut()
 	{
-		MultiplayerManager manager = HostMission(2, Teams.SWAT, Client(1));
+		MultiplayerManager manager = HostMission(2, Teams.SWAT, Play.Client(1));
 		MPCasinoRobberyCOP cop = manager.casinoRobberyCop;
 		manager.timeUntilAutostart = 1;
 		Play.Until(() => cop.RobberAI[0].isActive, 5);
 		Assert.Equal(0, manager.timeUntilAutostart);
 
 		KillUntil(manager, () => cop.currentEvent == 8);
-		Receive(manager, "ChangeEvent", 1337);
+		Play.Receive(manager, "ChangeEvent", 1337);
 		KillUntil(manager, () => cop.missionPassedPanel.activeSelf);
 	}
 
@@ -56,12 +56,12 @@ public class CoopTests
 	[Fact]
 	public void CityRobbersStealTheJewelsAndFightTheirWayOut()
 	{
-		MultiplayerManager manager = HostMission(3, Teams.ROBBER, Client(1));
+		MultiplayerManager manager = HostMission(3, Teams.ROBBER, Play.Client(1));
 		MPCityRobberyROBBER robber = manager.cityRobberyRobber;
-		Receive(manager, "StartJewelryRobbery");
+		Play.Receive(manager, "StartJewelryRobbery");
 		Assert.True(robber.robbing && robber.currentEvent == 5 && robber.stealButtonId != null);
 		for (int i = 0; i < 20; i++)
-			Receive(manager, "StealJewelryI");
+			Play.Receive(manager, "StealJewelryI");
 		Engine.Frame();
 		Assert.True(robber.SWATAI[0].isActive);
 		Assert.False(robber.robbing);
@@ -70,7 +70,7 @@ public class CoopTests
 		foreach (int[] place in new[] { new[] { 9, 1337 }, new[] { 11, 1338 }, new[] { 13, 1339 }, new[] { 14, 13391 }, new[] { 15, 13392 } })
 		{
 			KillUntil(manager, () => robber.currentEvent == place[0]);
-			Receive(manager, "ChangeEvent", place[1]);
+			Play.Receive(manager, "ChangeEvent", place[1]);
 		}
 		KillUntil(manager, () => robber.missionPassedPanel.activeSelf);
 		Assert.Equal(15, manager.coopKills);
@@ -80,7 +80,7 @@ public class CoopTests
 	[Fact]
 	public void MuseumCopsClearTheRoomsAsTheyGoIn()
 	{
-		NetworkPlayer ann = Client(1);
+		NetworkPlayer ann = Play.Client(1);
 		MultiplayerManager manager = HostMission(4, Teams.SWAT, ann);
 		MPMuseumRobberyCOP cop = manager.museumRobberyCop;
 		Ready(manager, "Ann", ann);
@@ -88,7 +88,7 @@ public class CoopTests
 		foreach (int[] room in new[] { new[] { 5, 1000 }, new[] { 6, 1001 }, new[] { 7, 1002 } })
 		{
 			KillUntil(manager, () => cop.currentEvent == room[0]);
-			Receive(manager, "ChangeEvent", room[1]);
+			Play.Receive(manager, "ChangeEvent", room[1]);
 		}
 		KillUntil(manager, () => cop.missionPassedPanel.activeSelf);
 	}
@@ -98,7 +98,7 @@ public class CoopTests
 	[Fact]
 	public void Bank2BotsHuntThePlayersAndTheCopsPassAtTheLastKill()
 	{
-		NetworkPlayer ann = Client(1);
+		NetworkPlayer ann = Play.Client(1);
 		MultiplayerManager manager = HostMission(5, Teams.SWAT, ann);
 		MPBankRobbery2COP cop = manager.bankRobbery2Cop;
 		Ready(manager, "Ann", ann);
@@ -111,7 +111,7 @@ public class CoopTests
 		Assert.True(player.GetComponent<PlayerController>().spectatePlayer);
 
 		KillUntil(manager, () => cop.currentEvent == 6 && manager.coopKills >= 4);
-		Receive(manager, "ChangeEvent", 1337);
+		Play.Receive(manager, "ChangeEvent", 1337);
 		KillUntil(manager, () => cop.missionPassedPanel.activeSelf);
 		Assert.Equal(17, manager.coopKills);
 	}
@@ -120,16 +120,16 @@ public class CoopTests
 	[Fact]
 	public void BetRobbersCrackTheGlassOpenTheDoorAndUnlockTheSafe()
 	{
-		MultiplayerManager manager = HostMission(6, Teams.ROBBER, Client(1));
+		MultiplayerManager manager = HostMission(6, Teams.ROBBER, Play.Client(1));
 		MPBetRobberyROBBER robber = manager.betRobberyRobber;
 		robber.currentEvent = 4;    // started
-		Receive(manager, "CrackBetGlassDoor");
+		Play.Receive(manager, "CrackBetGlassDoor");
 		Assert.Equal(5, robber.currentEvent);
 		Assert.True(robber.firstDoorBroken.activeSelf && !robber.firstDoor.activeSelf);
-		Receive(manager, "OpenSecondDoor");
+		Play.Receive(manager, "OpenSecondDoor");
 		Engine.Frame();
 		Assert.Equal(7, robber.currentEvent);
-		Receive(manager, "StartUnlockingI");
+		Play.Receive(manager, "StartUnlockingI");
 		Assert.Equal(8, robber.currentEvent);
 	}
 
@@ -137,13 +137,13 @@ public class CoopTests
 	[Fact]
 	public void TheRobbersRobWhileAnyOfThemIsInTheSafe()
 	{
-		MultiplayerManager manager = HostMission(1, Teams.ROBBER, Client(1), Client(2));
+		MultiplayerManager manager = HostMission(1, Teams.ROBBER, Play.Client(1), Play.Client(2));
 		MPBankRobberyROBBER robber = manager.bankRobberyRobber;
-		Receive(manager, "OnPlayerEnterSafe");
-		Receive(manager, "OnPlayerEnterSafe");
-		Receive(manager, "OnPlayerExitSafe");
+		Play.Receive(manager, "OnPlayerEnterSafe");
+		Play.Receive(manager, "OnPlayerEnterSafe");
+		Play.Receive(manager, "OnPlayerExitSafe");
 		Assert.True(robber.robbing);
-		Receive(manager, "OnPlayerExitSafe");
+		Play.Receive(manager, "OnPlayerExitSafe");
 		Assert.False(robber.robbing);
 	}
 
@@ -152,11 +152,7 @@ public class CoopTests
 	[Fact]
 	public void AClientPlaysTheBankThroughToTheLobby()
 	{
-		Play.ToMainMenu();
-		MultiplayerManager manager = Play.Get<MultiplayerManager>();
-		manager.port = Play.FreePort();
-		Play.Get<MainMenu>().UpdateMenu(11);
-		Play.Get<MainMenu>().BeginHost();
+		MultiplayerManager manager = Play.Host(11);
 		using (PeerProcess ann = new PeerProcess(typeof(Program).Assembly.Location, "--prefs", Path.GetTempFileName(), "--master", "http://127.0.0.1:1/"))
 		{
 			foreach (string line in new[] { "wait 7", "type mpName Ann", "press MainMenu.UpdateMenu 13", "join 127.0.0.1 " + manager.port })
@@ -199,17 +195,12 @@ public class CoopTests
 	// its level up with its bots made.
 	static MultiplayerManager HostMission(int mission, Teams team, params NetworkPlayer[] players)
 	{
-		Play.ToMainMenu();
-		MultiplayerManager manager = Play.Get<MultiplayerManager>();
-		manager.port = Play.FreePort();
-		Play.Get<MainMenu>().UpdateMenu(11);
-		Play.Get<MainMenu>().BeginHost();
-		Engine.Frame();
+		MultiplayerManager manager = Play.Host(11);
 		foreach (NetworkPlayer player in players)
-			Receive(manager, "RegisterPlayer", "Player " + player, player);
-		Receive(manager, "Client_UpdateGameInfo", "-", mission, team == Teams.ROBBER ? 2 : 1, "Player 1");
+			Play.Receive(manager, "RegisterPlayer", "Player " + player, player);
+		Play.Receive(manager, "Client_UpdateGameInfo", "-", mission, team == Teams.ROBBER ? 2 : 1, "Player 1");
 		foreach (NetworkPlayer player in players)
-			Receive(manager, "PlayerReady", 1, "Player " + player, player, 1);
+			Play.Receive(manager, "PlayerReady", 1, "Player " + player, player, 1);
 		Engine.Run(0.06f);
 		return manager;
 	}
@@ -217,8 +208,8 @@ public class CoopTests
 	// A client's intro is done and it has the bots: the level starts once the server's intro is done too.
 	static void Ready(MultiplayerManager manager, string name, NetworkPlayer player)
 	{
-		Receive(manager, "PlayerReady", 1, name, player, 2);
-		Receive(manager, "PlayerReady", 1, name, player, 3);
+		Play.Receive(manager, "PlayerReady", 1, name, player, 2);
+		Play.Receive(manager, "PlayerReady", 1, name, player, 3);
 	}
 
 	// The players shoot the bots in play, one hit a frame, as their hits come to the server, until the condition holds.
@@ -228,21 +219,8 @@ public class CoopTests
 		{
 			MPAI bot = Array.Find(manager.mpAI, ai => ai != null && ai.isActive && ai.health > 0);
 			if (!condition() && bot != null)
-				Receive(manager, "DamageAI", bot.id, 100f, 0f);
+				Play.Receive(manager, "DamageAI", bot.id, 100f, 0f);
 			return condition();
 		}, 15);
-	}
-
-	// An RPC from a client as the server runs it.
-	static void Receive(MultiplayerManager manager, string rpc, params object[] args)
-	{
-		manager.nView.RPC(rpc, RPCMode.Server, args);
-	}
-
-	// A client as the server knows it (the stand-in makes them only as clients connect).
-	static NetworkPlayer Client(int index)
-	{
-		return (NetworkPlayer)Activator.CreateInstance(typeof(NetworkPlayer), BindingFlags.Instance | BindingFlags.NonPublic, null,
-			new object[] { index, "127.0.0.1", 50000 + index }, null);
 	}
 }

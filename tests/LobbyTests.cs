@@ -74,17 +74,18 @@ public class LobbyTests
 	[Fact]
 	public void TheServerStartsTheMissionWhenEveryRegisteredPlayerIsReady()
 	{
-		MultiplayerManager manager = HostCoop();
-		NetworkPlayer ann = Client(1), bob = Client(2);
-		Receive(manager, "RegisterPlayer", "Ann", ann);
-		Receive(manager, "RegisterPlayer", "Bob", bob);
+		MultiplayerManager manager = Play.Host(11);
+		Assert.True(Network.isServer);
+		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2);
+		Play.Receive(manager, "RegisterPlayer", "Ann", ann);
+		Play.Receive(manager, "RegisterPlayer", "Bob", bob);
 		Assert.Equal("Ann\nBob", Play.Get<Lobby>().playersText.text);
 
-		Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
-		Receive(manager, "PlayerReady", 0, "Bob", bob, 1);
-		Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
+		Play.Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
+		Play.Receive(manager, "PlayerReady", 0, "Bob", bob, 1);
+		Play.Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
 		Assert.Equal(Scenes.Lobby, Application.loadedLevel);
-		Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
+		Play.Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
 		Assert.Equal(Scenes.CoopLevel(1), Application.loadedLevel);
 		Engine.Run(0.04f);
 		Assert.NotNull(manager.bankRobberyCop);     // the lobby starts on the cops' side
@@ -93,20 +94,21 @@ public class LobbyTests
 	[Fact]
 	public void AChangeOfMissionOrTeamIsFollowedByTheServerAndUnreadiesEveryone()
 	{
-		MultiplayerManager manager = HostCoop();
-		NetworkPlayer ann = Client(1), bob = Client(2);
-		Receive(manager, "RegisterPlayer", "Ann", ann);
-		Receive(manager, "RegisterPlayer", "Bob", bob);
-		Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
+		MultiplayerManager manager = Play.Host(11);
+		Assert.True(Network.isServer);
+		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2);
+		Play.Receive(manager, "RegisterPlayer", "Ann", ann);
+		Play.Receive(manager, "RegisterPlayer", "Bob", bob);
+		Play.Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
 
-		Receive(manager, "Client_UpdateGameInfo", "-", 3, 2, "Bob");
+		Play.Receive(manager, "Client_UpdateGameInfo", "-", 3, 2, "Bob");
 		Lobby lobby = Play.Get<Lobby>();
 		Assert.Equal("Jewelry Robbery", lobby.mpMissionName.text);
 		Assert.Equal(Color.red, lobby.robbersTeam.color);
 		Assert.Equal("Ann\nBob", lobby.playersText.text);
-		Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
+		Play.Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
 		Assert.Equal(Scenes.Lobby, Application.loadedLevel);
-		Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
+		Play.Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
 		Assert.Equal(Scenes.CoopLevel(3), Application.loadedLevel);
 		Engine.Run(0.04f);
 		Assert.NotNull(manager.cityRobberyRobber);
@@ -115,42 +117,17 @@ public class LobbyTests
 	[Fact]
 	public void APlayerWhoLeavesIsDroppedAndThoseLeftStartIfAllReady()
 	{
-		MultiplayerManager manager = HostCoop();
-		NetworkPlayer ann = Client(1), bob = Client(2);
-		Receive(manager, "RegisterPlayer", "Ann", ann);
-		Receive(manager, "RegisterPlayer", "Bob", bob);
-		Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
+		MultiplayerManager manager = Play.Host(11);
+		Assert.True(Network.isServer);
+		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2);
+		Play.Receive(manager, "RegisterPlayer", "Ann", ann);
+		Play.Receive(manager, "RegisterPlayer", "Bob", bob);
+		Play.Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
 
 		Engine.Broadcast("OnPlayerDisconnected", bob);
 		Assert.Equal("Ann", manager.gamePlayers);
 		Assert.Single(manager.playersList);
 		Assert.Equal(Scenes.CoopLevel(1), Application.loadedLevel);
-	}
-
-	// Co-op hosted from the menu on a free port; the server's lobby started.
-	static MultiplayerManager HostCoop()
-	{
-		Play.ToMainMenu();
-		MultiplayerManager manager = Play.Get<MultiplayerManager>();
-		manager.port = Play.FreePort();
-		Play.Get<MainMenu>().UpdateMenu(11);
-		Play.Get<MainMenu>().BeginHost();
-		Engine.Frame();
-		Assert.True(Network.isServer);
-		return manager;
-	}
-
-	// An RPC from a client's lobby as the server runs it.
-	static void Receive(MultiplayerManager manager, string rpc, params object[] args)
-	{
-		manager.nView.RPC(rpc, RPCMode.Server, args);
-	}
-
-	// A client as the server knows it (the stand-in makes them only as clients connect).
-	static NetworkPlayer Client(int index)
-	{
-		return (NetworkPlayer)Activator.CreateInstance(typeof(NetworkPlayer), BindingFlags.Instance | BindingFlags.NonPublic, null,
-			new object[] { index, "127.0.0.1", 50000 + index }, null);
 	}
 
 	// From the main menu to the server's lobby under that name, registered.

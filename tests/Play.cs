@@ -65,6 +65,31 @@ public static class Play
 		}
 	}
 
+	// Hosted from the menu on a free port, as a dedicated server: 11 co-op (the lobby), 12 team deathmatch.
+	public static MultiplayerManager Host(int gameType)
+	{
+		ToMainMenu();
+		MultiplayerManager manager = Get<MultiplayerManager>();
+		manager.port = FreePort();
+		Get<MainMenu>().UpdateMenu(gameType);
+		Get<MainMenu>().BeginHost();
+		Engine.Frame();
+		return manager;
+	}
+
+	// An RPC from a client as the server runs it.
+	public static void Receive(MultiplayerManager manager, string rpc, params object[] args)
+	{
+		manager.nView.RPC(rpc, RPCMode.Server, args);
+	}
+
+	// A client as the server knows it (the stand-in makes them only as clients connect).
+	public static NetworkPlayer Client(int index)
+	{
+		return (NetworkPlayer)Activator.CreateInstance(typeof(NetworkPlayer), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic,
+			null, new object[] { index, "127.0.0.1", 50000 + index }, null);
+	}
+
 	public static int FreePort()
 	{
 		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);

@@ -13,10 +13,10 @@ public class TdmTests
 	public void AClientPicksATeamIsSpawnedHitKilledAndWaitsForTheMatchToRunOut()
 	{
 		MultiplayerManager manager = HostTdm();
-		NetworkPlayer cid = Client(90), dan = Client(91);
-		Receive(manager, "RegisterPlayer", "Cid", cid);
-		Receive(manager, "RegisterPlayer", "Dan", dan);
-		Receive(manager, "SetPlayerTeam", dan, 2);
+		NetworkPlayer cid = Play.Client(90), dan = Play.Client(91);
+		Play.Receive(manager, "RegisterPlayer", "Cid", cid);
+		Play.Receive(manager, "RegisterPlayer", "Dan", dan);
+		Play.Receive(manager, "SetPlayerTeam", dan, 2);
 		using (PeerProcess ann = new PeerProcess(typeof(Program).Assembly.Location, "--prefs", Path.GetTempFileName(), "--master", "http://127.0.0.1:1/"))
 		{
 			foreach (string line in new[] { "wait 7", "type mpName Ann", "press MainMenu.UpdateMenu 13", "join 127.0.0.1 " + manager.port })
@@ -25,7 +25,7 @@ public class TdmTests
 			ann.Send("click robbersTeamButton");
 			Play.WaitReal(() => Player(manager, "Ann") != null && Player(manager, "Ann").team == Teams.ROBBER);
 			Assert.False(manager.matchStarted);
-			Receive(manager, "SetPlayerTeam", cid, 1);
+			Play.Receive(manager, "SetPlayerTeam", cid, 1);
 			Engine.Frame();
 			Assert.True(manager.matchStarted);
 
@@ -53,17 +53,17 @@ public class TdmTests
 	public void AMatchBeginsOnlyWhenBothTeamsHaveAPlayer()
 	{
 		MultiplayerManager manager = HostTdm();
-		NetworkPlayer ann = Client(1), bob = Client(2), cid = Client(3);
-		Receive(manager, "RegisterPlayer", "Ann", ann);
-		Receive(manager, "RegisterPlayer", "Bob", bob);
-		Receive(manager, "RegisterPlayer", "Cid", cid);
-		Receive(manager, "SetPlayerTeam", ann, 1);
-		Receive(manager, "SetPlayerTeam", bob, 1);
+		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2), cid = Play.Client(3);
+		Play.Receive(manager, "RegisterPlayer", "Ann", ann);
+		Play.Receive(manager, "RegisterPlayer", "Bob", bob);
+		Play.Receive(manager, "RegisterPlayer", "Cid", cid);
+		Play.Receive(manager, "SetPlayerTeam", ann, 1);
+		Play.Receive(manager, "SetPlayerTeam", bob, 1);
 		Engine.Frame();
 		Assert.False(manager.matchStarted);
 		Assert.Equal("Ann (0)\nBob (0)", manager.tdmLevel.copsPlayers.text);
 
-		Receive(manager, "SetPlayerTeam", bob, 2);
+		Play.Receive(manager, "SetPlayerTeam", bob, 2);
 		Engine.Frame();
 		Assert.True(manager.matchStarted);
 		Assert.Equal(Time.time, manager.gameOverTimer);
@@ -76,7 +76,7 @@ public class TdmTests
 	public void AKillCountsForTheLastDamagerAndATeamLosesWhenAllItsPlayersAreDown()
 	{
 		MultiplayerManager manager = HostTdm();
-		NetworkPlayer ann = Client(1), bob = Client(2), cid = Client(3);
+		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2), cid = Play.Client(3);
 		StartMatch(manager, ann, 1, bob, 2, cid, 1);
 		MPPlayerSettings annBody = Body(manager, ann, 0), cidBody = Body(manager, cid, 0);
 
@@ -104,7 +104,7 @@ public class TdmTests
 	public void AMatchTimesOutAfter180sAndTheNextBeginsAfterTheRest()
 	{
 		MultiplayerManager manager = HostTdm();
-		NetworkPlayer ann = Client(1), bob = Client(2), dan = Client(4);
+		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2), dan = Play.Client(4);
 		StartMatch(manager, ann, 1, bob, 2, dan, 2);
 		manager.DamageTDMPlayer(ann, Body(manager, dan, 1).nView.viewID, 130);
 		Assert.Equal(1, Player(manager, "Ann").kills);
@@ -129,12 +129,7 @@ public class TdmTests
 	// TDM hosted from the menu on a free port: the server's team deathmatch level, no match ended in the last 10 s.
 	static MultiplayerManager HostTdm()
 	{
-		Play.ToMainMenu();
-		MultiplayerManager manager = Play.Get<MultiplayerManager>();
-		manager.port = Play.FreePort();
-		Play.Get<MainMenu>().UpdateMenu(12);
-		Play.Get<MainMenu>().BeginHost();
-		Engine.Frame();
+		MultiplayerManager manager = Play.Host(12);
 		Assert.True(Network.isServer);
 		Assert.Equal(Scenes.Tdm, Application.loadedLevel);
 		manager.gameOverTimer = Time.time - 10;
@@ -147,29 +142,16 @@ public class TdmTests
 		string[] names = { "Ann", "Bob", "Cid", "Dan" };
 		foreach (var (player, team) in new[] { (a, aTeam), (b, bTeam), (c, cTeam) })
 		{
-			Receive(manager, "RegisterPlayer", names[int.Parse(player.ToString()) - 1], player);
-			Receive(manager, "SetPlayerTeam", player, team);
+			Play.Receive(manager, "RegisterPlayer", names[int.Parse(player.ToString()) - 1], player);
+			Play.Receive(manager, "SetPlayerTeam", player, team);
 		}
 		Engine.Frame();
 		Assert.True(manager.matchStarted);
 	}
 
-	// An RPC from a client as the server runs it.
-	static void Receive(MultiplayerManager manager, string rpc, params object[] args)
-	{
-		manager.nView.RPC(rpc, RPCMode.Server, args);
-	}
-
 	static PlayersList Player(MultiplayerManager manager, string name)
 	{
 		return manager.playersList.Find(p => p.pName == name);
-	}
-
-	// A client as the server knows it (the stand-in makes them only as clients connect).
-	static NetworkPlayer Client(int index)
-	{
-		return (NetworkPlayer)Activator.CreateInstance(typeof(NetworkPlayer), BindingFlags.Instance | BindingFlags.NonPublic, null,
-			new object[] { index, "127.0.0.1", 50000 + index }, null);
 	}
 
 	// The body a client would spawn for a team (0 cops, 1 robbers), its view that client's.
