@@ -8,10 +8,4 @@ public class MPUIWarnings : MonoBehaviour {
 	{
 		warnings[id].SetActive(true);
 	}
-
-	// Called by the OK button of the warning's panel
-	public void HideWarning(int id)
-	{
-		warnings[id].SetActive(false);
-	}
 }
