@@ -96,15 +96,7 @@ public static partial class Scenes
 		CoopSide robbers = new CoopSide("robber", Teams.COP, start, 180f);
 		MPCityRobberyROBBER robber = robbers.Script<MPCityRobberyROBBER>(robbers.Spawns("SWATS", 15, new Vector3(30, 0, -58), new Vector3(105, 0, -56)), null);
 		robber.Civilians = Clips(Make("Civilians", robbers.mission.transform), "handsup 1", 1f).gameObject;
-		robber.jewelry = new GameObject[20];
-		for (int i = 0; i < robber.jewelry.Length; i++)
-		{
-			robber.jewelry[i] = Make<Renderer>("jewelry " + i, robbers.mission.transform).gameObject;
-			robber.jewelry[i].transform.position = new Vector3(5 + i % 4 * 3.5f, i < 12 ? 1f : 5f, -76 - i / 4 * 5);
-		}
-		GameObject stealButton = Engine.Prefab("stealButton");
-		stealButton.AddComponent<TDLBA>().theButton = Make<Button>("theButton", stealButton.transform);
-		robber.stealButton = stealButton;
+		JewelryStore(robber, robbers.mission.transform);
 		robber.swatTrucks = robbers.Trucks(3, new Vector3(130, 0, -53.7f), new Vector3(20, 0, 0), 270f);
 		robber.checkpoint1 = robbers.Spot("checkpoint1", new Vector3(25, 0, -65));
 		Finish(robber);
@@ -140,35 +132,20 @@ public static partial class Scenes
 	// second door (at -12.7, -1.7, -24.6) and the safe (x -20.0..-15.6, z -27.1..-21.7); the way out is +x.
 	static void BuildCoopBetRobbery()
 	{
-		GameObject firstDoor = Make("firstDoor");
-		firstDoor.transform.position = new Vector3(-5, 0, -10);
-		GameObject firstDoorBroken = Make("firstDoorBroken", active: false);
-		firstDoorBroken.transform.position = firstDoor.transform.position;
-		firstDoorBroken.AddComponent<AudioSource>();
-		firstDoorBroken.AddComponent<ParticleSystem>();
-		GameObject secondDoor = Make("secondDoor");
-		secondDoor.transform.position = new Vector3(-12.7f, -1.7f, -24.6f);
-		GameObject safeDoor = Make("safeDoor");
-		safeDoor.transform.position = new Vector3(-17.8f, -2, -21.7f);
+		GameObject[] doors = BetDoors();
 
 		CoopSide cops = new CoopSide("cop", Teams.ROBBER, Vector3.zero, 0f);
 		MPBetRobberyCOP cop = cops.Script<MPBetRobberyCOP>(cops.Bots("SWATS", 2, Teams.COP, new Vector3(-1.5f, 0, 4), new Vector3(1.5f, 0, 4)),
 			cops.Spawns("Robbers", 15, new Vector3(-15, 0, -5), new Vector3(-30, 0, -20)));
 		cop.checkpoint1 = cops.Spot("checkpoint1", new Vector3(-10, 0, 0));
-		cop.firstDoor = firstDoor;
-		cop.firstDoorBroken = firstDoorBroken;
-		cop.secondDoor = secondDoor;
-		cop.safeDoor = safeDoor;
+		SetBetDoors(cop, doors);
 		Finish(cop);
 
 		CoopSide robbers = new CoopSide("robber", Teams.COP, Vector3.zero, 0f);
 		MPBetRobberyROBBER robber = robbers.Script<MPBetRobberyROBBER>(robbers.Spawns("SWATS", 15, new Vector3(15, 0, 5), new Vector3(30, 0, 5)), null);
 		robber.crackButton = robbers.Prompt("crackButton");
 		robber.hackButton = robbers.Prompt("hackButton");
-		robber.firstDoor = firstDoor;
-		robber.firstDoorBroken = firstDoorBroken;
-		robber.secondDoor = secondDoor;
-		robber.safeDoor = safeDoor;
+		SetBetDoors(robber, doors);
 		robber.alarm = Make<AudioSource>("alarm").gameObject;
 		robber.checkpoint1 = robbers.Spot("checkpoint1", new Vector3(0, 0, -5));
 		robber.checkpoint2 = robbers.Spot("checkpoint2", new Vector3(10, 0, 0));

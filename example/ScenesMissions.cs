@@ -103,15 +103,7 @@ public static partial class Scenes
 		CityRobberyRobber robber = robbers.Script<CityRobberyRobber>(robbers.Bots("SWATS", 15, Teams.COP, new Vector3(30, 0, -58), new Vector3(105, 0, -56)),
 			robbers.Bots("Robbers", 2, Teams.ROBBER, start + new Vector3(-2, 0, -2), start + new Vector3(2, 0, -2)));
 		robber.Civilians = Clips(Make("Civilians", robbers.root.transform), "handsup 1", 1f).gameObject;
-		robber.jewelry = new GameObject[20];
-		for (int i = 0; i < robber.jewelry.Length; i++)
-		{
-			robber.jewelry[i] = Make<Renderer>("jewelry " + i, robbers.root.transform).gameObject;
-			robber.jewelry[i].transform.position = new Vector3(5 + i % 4 * 3.5f, i < 12 ? 1f : 5f, -76 - i / 4 * 5);
-		}
-		GameObject stealButton = Engine.Prefab("stealButton");
-		stealButton.AddComponent<TDLBA>().theButton = Make<Button>("theButton", stealButton.transform);
-		robber.stealButton = stealButton;
+		JewelryStore(robber, robbers.root.transform);
 		robber.swatTrucks = robbers.Trucks(3, new Vector3(130, 0, -53.7f), new Vector3(20, 0, 0), 270f);
 		robber.checkpoint1 = robbers.Spot("checkpoint1", new Vector3(25, 0, -65));
 		Fill(robber);
@@ -159,25 +151,13 @@ public static partial class Scenes
 		betCenter.copsUI = Make("copsUI", betCenter.transform, false);
 		betCenter.robbersUI = Make("robbersUI", betCenter.transform, false);
 
-		GameObject firstDoor = Make("firstDoor");
-		firstDoor.transform.position = new Vector3(-5, 0, -10);
-		GameObject firstDoorBroken = Make("firstDoorBroken", active: false);
-		firstDoorBroken.transform.position = firstDoor.transform.position;
-		firstDoorBroken.AddComponent<AudioSource>();
-		firstDoorBroken.AddComponent<ParticleSystem>();
-		GameObject secondDoor = Make("secondDoor");
-		secondDoor.transform.position = new Vector3(-12.7f, -1.7f, -24.6f);
-		GameObject safeDoor = Make("safeDoor");
-		safeDoor.transform.position = new Vector3(-17.8f, -2, -21.7f);
+		GameObject[] doors = BetDoors();
 
 		Side cops = new Side("copMission", Teams.COP, Vector3.zero, 0f, betCenter.copsUI.transform);
 		BetRobberyCop cop = cops.Script<BetRobberyCop>(cops.Bots("SWATS", 2, Teams.COP, new Vector3(-1.5f, 0, 4), new Vector3(1.5f, 0, 4)),
 			cops.Bots("Robbers", 15, Teams.ROBBER, new Vector3(-15, 0, -5), new Vector3(-30, 0, -20)));
 		cop.checkpoint1 = cops.Spot("checkpoint1", new Vector3(-10, 0, 0));
-		cop.firstDoor = firstDoor;
-		cop.firstDoorBroken = firstDoorBroken;
-		cop.secondDoor = secondDoor;
-		cop.safeDoor = safeDoor;
+		SetBetDoors(cop, doors);
 		Fill(cop);
 
 		Side robbers = new Side("robberMission", Teams.ROBBER, Vector3.zero, 0f, betCenter.robbersUI.transform);
@@ -185,10 +165,7 @@ public static partial class Scenes
 			new Transform[0]);
 		robber.crackButton = Make<TDLBA1>("crackButton", robbers.root.transform, false).gameObject;
 		robber.crackButton.GetComponent<TDLBA1>().theButton = Make<Button>("theButton", robber.crackButton.transform);
-		robber.firstDoor = firstDoor;
-		robber.firstDoorBroken = firstDoorBroken;
-		robber.secondDoor = secondDoor;
-		robber.safeDoor = safeDoor;
+		SetBetDoors(robber, doors);
 		robber.alarm = Make<AudioSource>("alarm").gameObject;
 		robber.checkpoint1 = robbers.Spot("checkpoint1", new Vector3(0, 0, -5));
 		robber.checkpoint2 = robbers.Spot("checkpoint2", new Vector3(10, 0, 0));
@@ -216,6 +193,46 @@ public static partial class Scenes
 			robbers.root.SetActive(true);
 			robberScript.enabled = true;
 		}
+	}
+
+	// The jewelry store's 20 jewels on their shelves and the steal button that goes from one to the next.
+	static void JewelryStore(MonoBehaviour robber, Transform under)
+	{
+		GameObject[] jewelry = new GameObject[20];
+		for (int i = 0; i < jewelry.Length; i++)
+		{
+			jewelry[i] = Make<Renderer>("jewelry " + i, under).gameObject;
+			jewelry[i].transform.position = new Vector3(5 + i % 4 * 3.5f, i < 12 ? 1f : 5f, -76 - i / 4 * 5);
+		}
+		GameObject stealButton = Engine.Prefab("stealButton");
+		stealButton.AddComponent<TDLBA>().theButton = Make<Button>("theButton", stealButton.transform);
+		SetField(robber, "jewelry", jewelry);
+		SetField(robber, "stealButton", stealButton);
+	}
+
+	// The bet center's doors, which both teams' scripts share: the glass door (and its broken self), the second door
+	// and the safe's door.
+	static GameObject[] BetDoors()
+	{
+		GameObject firstDoor = Make("firstDoor");
+		firstDoor.transform.position = new Vector3(-5, 0, -10);
+		GameObject firstDoorBroken = Make("firstDoorBroken", active: false);
+		firstDoorBroken.transform.position = firstDoor.transform.position;
+		firstDoorBroken.AddComponent<AudioSource>();
+		firstDoorBroken.AddComponent<ParticleSystem>();
+		GameObject secondDoor = Make("secondDoor");
+		secondDoor.transform.position = new Vector3(-12.7f, -1.7f, -24.6f);
+		GameObject safeDoor = Make("safeDoor");
+		safeDoor.transform.position = new Vector3(-17.8f, -2, -21.7f);
+		return new[] { firstDoor, firstDoorBroken, secondDoor, safeDoor };
+	}
+
+	static void SetBetDoors(MonoBehaviour script, GameObject[] doors)
+	{
+		SetField(script, "firstDoor", doors[0]);
+		SetField(script, "firstDoorBroken", doors[1]);
+		SetField(script, "secondDoor", doors[2]);
+		SetField(script, "safeDoor", doors[3]);
 	}
 
 	// The blood the scripts spill, with its splash sound.
