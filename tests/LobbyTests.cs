@@ -74,11 +74,8 @@ public class LobbyTests
 	[Fact]
 	public void TheServerStartsTheMissionWhenEveryRegisteredPlayerIsReady()
 	{
-		MultiplayerManager manager = Play.Host(11);
-		Assert.True(Network.isServer);
 		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2);
-		Play.Receive(manager, "RegisterPlayer", "Ann", ann);
-		Play.Receive(manager, "RegisterPlayer", "Bob", bob);
+		MultiplayerManager manager = LobbyOf(ann, bob);
 		Assert.Equal("Ann\nBob", Play.Get<Lobby>().playersText.text);
 
 		Play.Receive(manager, "PlayerReady", 1, "Bob", bob, 1);
@@ -94,11 +91,8 @@ public class LobbyTests
 	[Fact]
 	public void AChangeOfMissionOrTeamIsFollowedByTheServerAndUnreadiesEveryone()
 	{
-		MultiplayerManager manager = Play.Host(11);
-		Assert.True(Network.isServer);
 		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2);
-		Play.Receive(manager, "RegisterPlayer", "Ann", ann);
-		Play.Receive(manager, "RegisterPlayer", "Bob", bob);
+		MultiplayerManager manager = LobbyOf(ann, bob);
 		Play.Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
 
 		Play.Receive(manager, "Client_UpdateGameInfo", "-", 3, 2, "Bob");
@@ -117,11 +111,8 @@ public class LobbyTests
 	[Fact]
 	public void APlayerWhoLeavesIsDroppedAndThoseLeftStartIfAllReady()
 	{
-		MultiplayerManager manager = Play.Host(11);
-		Assert.True(Network.isServer);
 		NetworkPlayer ann = Play.Client(1), bob = Play.Client(2);
-		Play.Receive(manager, "RegisterPlayer", "Ann", ann);
-		Play.Receive(manager, "RegisterPlayer", "Bob", bob);
+		MultiplayerManager manager = LobbyOf(ann, bob);
 		Play.Receive(manager, "PlayerReady", 1, "Ann", ann, 1);
 
 		Engine.Broadcast("OnPlayerDisconnected", bob);
@@ -152,5 +143,15 @@ public class LobbyTests
 		server.Send("press MainMenu.BeginHost");
 		server.WaitFor("[level: Lobby]");
 		return server;
+	}
+
+	// Co-op hosted from the menu: the server's lobby with Ann and Bob registered.
+	static MultiplayerManager LobbyOf(NetworkPlayer ann, NetworkPlayer bob)
+	{
+		MultiplayerManager manager = Play.Host(11);
+		Assert.True(Network.isServer);
+		Play.Receive(manager, "RegisterPlayer", "Ann", ann);
+		Play.Receive(manager, "RegisterPlayer", "Bob", bob);
+		return manager;
 	}
 }
