@@ -138,15 +138,21 @@ public static class Commands
 				GameObject.FindGameObjectWithTag("Multiplayer Manager").GetComponent<MultiplayerManager>().JoinServer(address[0], int.Parse(address[1]));
 				break;
 			case "throw":
-				// the grenade button of the player's weapon (not in this code): the level's networked grenade to x, z
+				// the grenade button of the player's weapon (not in this code): the level's grenade to x, z, networked on
+				// the network
 				string[] to = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 				MultiplayerManager manager = GameObject.FindGameObjectWithTag("Multiplayer Manager").GetComponent<MultiplayerManager>();
+				bool online = Network.peerType != NetworkPeerType.Disconnected;
 				foreach (GameObject go in Engine.Objects)
 				{
 					Grenade grenade = go.GetComponent<Grenade>();
-					if (to.Length == 3 && grenade != null && grenade.multiplayer && !go.activeInHierarchy && grenade.type == int.Parse(to[0]))
+					if (to.Length == 3 && grenade != null && grenade.multiplayer == online && !go.activeInHierarchy && grenade.type == int.Parse(to[0]))
 					{
-						Network.Instantiate(grenade, new Vector3(Number(to[1]), 0, Number(to[2])), Quaternion.identity, grenade.type == 1 ? manager.grenadeGroup : manager.stunGroup);
+						Vector3 at = new Vector3(Number(to[1]), 0, Number(to[2]));
+						if (online)
+							Network.Instantiate(grenade, at, Quaternion.identity, grenade.type == 1 ? manager.grenadeGroup : manager.stunGroup);
+						else
+							UnityEngine.Object.Instantiate(grenade, at, Quaternion.identity);
 						break;
 					}
 				}
@@ -163,6 +169,8 @@ public static class Commands
 				body.transform.position = new Vector3(Number(xz[0]), body.transform.position.y, Number(xz[1]));
 				break;
 			case "shoot":
+				if (Network.peerType == NetworkPeerType.Disconnected)
+					return ShootInMission(rest);
 				// the fire button aimed at a co-op bot that is in play (the weapon is not in this code): the hit here and on
 				// the other peers, as the grenade does
 				MultiplayerManager coop = GameObject.FindGameObjectWithTag("Multiplayer Manager").GetComponent<MultiplayerManager>();
@@ -196,6 +204,31 @@ public static class Commands
 		}
 		Engine.Frame();
 		return null;
+	}
+
+	// The fire button in a single-player mission, aimed at a bot of the other team that is in play: the mission script's
+	// RobberAI (as the cops) or SWATAI (as the robbers), 0 up, in the order the script holds them. The kills are printed.
+	static string ShootInMission(string rest)
+	{
+		Teams team = GameObject.FindGameObjectWithTag("Player Settings").GetComponent<PlayerSettings>().team;
+		foreach (GameObject go in Engine.Objects)
+		{
+			if (!go.activeInHierarchy)
+				continue;
+			foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+			{
+				AI[] bots = script.enabled ? script.GetType().GetField(team == Teams.COP ? "RobberAI" : "SWATAI")?.GetValue(script) as AI[] : null;
+				if (bots == null)
+					continue;
+				AI bot = int.TryParse(rest, out int id) && id >= 0 && id < bots.Length ? bots[id] : null;
+				if (bot == null || !bot.gameObject.activeInHierarchy || bot.health <= 0)
+					return "no bot " + rest;
+				bot.GetHit(100, 0);
+				Engine.Frame();
+				return null;
+			}
+		}
+		return "no bot " + rest;
 	}
 
 	// Calls a component's public handler with its argument, as Unity's button wiring does.
@@ -250,6 +283,7 @@ public class ScreenPrinter
 	readonly Dictionary<GameObject, Color> colors = new Dictionary<GameObject, Color>();
 	readonly Dictionary<GameObject, bool> active = new Dictionary<GameObject, bool>();
 	readonly Dictionary<GameObject, string> playing = new Dictionary<GameObject, string>();
+	readonly Dictionary<GameObject, int> kills = new Dictionary<GameObject, int>();
 	readonly List<string> events = new List<string>();
 	string lastEvent;
 
@@ -266,6 +300,7 @@ public class ScreenPrinter
 		colors.Clear();
 		active.Clear();
 		playing.Clear();
+		kills.Clear();
 		lastEvent = null;
 	}
 
@@ -297,6 +332,13 @@ public class ScreenPrinter
 				if (animation.playing != null && (!playing.TryGetValue(go, out string was2) || was2 != animation.playing))
 					output.WriteLine("play: " + go.name + " " + animation.playing);
 				playing[go] = animation.playing;
+			}
+			PlayerStats stats = go.GetComponent<PlayerStats>();
+			if (stats != null && go.activeInHierarchy)
+			{
+				if (kills.TryGetValue(go, out int counted) ? counted != stats.kills : stats.kills > 0)
+					output.WriteLine("kills: " + stats.kills);
+				kills[go] = stats.kills;
 			}
 			Text text = go.GetComponent<Text>();
 			if (text == null || !go.activeInHierarchy)
