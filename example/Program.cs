@@ -112,10 +112,16 @@ public static class Commands
 				string text = target.Length > 1 ? target[1] : "";
 				InputField field = Find<InputField>(target[0]);
 				Text label = Find<Text>(target[0]);
+				Slider slider = Find<Slider>(target[0]);
+				Toggle toggle = Find<Toggle>(target[0]);
 				if (field != null)
 					field.text = text;
 				else if (label != null)
 					label.text = text;
+				else if (slider != null)
+					slider.value = Number(text);
+				else if (toggle != null)
+					toggle.isOn = text == "on";
 				else
 					return "no text field " + target[0];
 				break;
@@ -284,6 +290,7 @@ public class ScreenPrinter
 	readonly Dictionary<GameObject, bool> active = new Dictionary<GameObject, bool>();
 	readonly Dictionary<GameObject, string> playing = new Dictionary<GameObject, string>();
 	readonly Dictionary<GameObject, int> kills = new Dictionary<GameObject, int>();
+	readonly Dictionary<GameObject, string> controls = new Dictionary<GameObject, string>();
 	readonly List<string> events = new List<string>();
 	string lastEvent;
 
@@ -301,11 +308,14 @@ public class ScreenPrinter
 		active.Clear();
 		playing.Clear();
 		kills.Clear();
+		controls.Clear();
 		lastEvent = null;
 	}
 
 	public void Print()
 	{
+		// a level just loaded has drawn no frame yet: its controls show what its scripts' Start puts on them
+		bool loaded = events.Exists(message => message.StartsWith("level: "));
 		foreach (string message in events)
 			if (message != lastEvent)
 				output.WriteLine("[" + (lastEvent = message) + "]");
@@ -340,6 +350,11 @@ public class ScreenPrinter
 					output.WriteLine("kills: " + stats.kills);
 				kills[go] = stats.kills;
 			}
+			string control = Control(go);
+			if (control != null && go.activeInHierarchy && !loaded && (!controls.TryGetValue(go, out string shownControl) || shownControl != control))
+				output.WriteLine(control);
+			if (!loaded)
+				controls[go] = control;
 			Text text = go.GetComponent<Text>();
 			if (text == null || !go.activeInHierarchy)
 				continue;
@@ -351,5 +366,20 @@ public class ScreenPrinter
 				output.WriteLine("color " + go.name + ": " + (text.color.Equals(Color.red) ? "red" : text.color.Equals(Color.white) ? "white" : text.color.ToString()));
 			colors[go] = text.color;
 		}
+	}
+
+	// A slider's value, a toggle's state, or the place and size of a camera that TouchCamera moves, as the screen shows it.
+	static string Control(GameObject go)
+	{
+		Slider slider = go.GetComponent<Slider>();
+		Toggle toggle = go.GetComponent<Toggle>();
+		Camera camera = go.GetComponent<Camera>();
+		if (slider != null)
+			return "value " + go.name + ": " + slider.value.ToString(CultureInfo.InvariantCulture);
+		if (toggle != null)
+			return "toggle " + go.name + ": " + (toggle.isOn ? "on" : "off");
+		if (camera != null && go.GetComponent<TouchCamera>() != null)
+			return "camera " + go.name + ": " + go.transform.position + " size " + camera.orthographicSize.ToString("0.##", CultureInfo.InvariantCulture);
+		return null;
 	}
 }

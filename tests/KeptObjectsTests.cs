@@ -48,6 +48,8 @@ public class KeptObjectsTests
 		Assert.False(AdmobAd.Instance().bannerShown);
 	}
 
+	// Asked for outside a mission the interstitial shows at once; a mission asks for one as it loads, which waits for the
+	// lobby. Straight from the menu the lobby shows none.
 	[Fact]
 	public void InterstitialShowsAtOnceOutsideAMissionAndWaitsForTheLobbyDuringOne()
 	{
@@ -58,8 +60,11 @@ public class KeptObjectsTests
 		Assert.True(AdmobAd.Instance().interstitialShown);
 		AdmobAd.Instance().DismissInterstitialAd();
 
-		settings.isPlaying = true;
-		settings.CreateInterstitialAd();
+		Application.LoadLevel(Scenes.Lobby);
+		Engine.Frame();
+		Assert.False(AdmobAd.Instance().interstitialShown);
+		Application.LoadLevel(Scenes.CoopLevel(1));
+		Engine.Frame();
 		Assert.True(settings.interstitialReady);
 		Assert.False(AdmobAd.Instance().interstitialShown);
 		Application.LoadLevel(Scenes.Lobby);

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,7 @@ public class MenuTests
 		Assert.NotNull(Play.Get<MainMenu>());
 	}
 
+	// The sliders and toggles set as a finger does, saved, and shown again after a restart.
 	[Fact]
 	public void SettingsChangedInTheMenuComeBackAfterARestart()
 	{
@@ -26,13 +28,20 @@ public class MenuTests
 		MainMenu menu = Play.Get<MainMenu>();
 		menu.UpdateMenu(3);
 		menu.UpdateGraphics(1);
-		menu.lookSlider.value = 0.9f;
-		menu.resSlider.value = 1.4f;
-		menu.musicToggle.isOn = false;
-		menu.UpdateMenu(6);
+		StringWriter screen = new StringWriter();
+		ScreenPrinter printer = new ScreenPrinter(screen);
+		Commands.Run("type lookSlider 0.9", printer);
+		Commands.Run("type resSlider 1.4", printer);
+		Commands.Run("type musicToggle off", printer);
+		Commands.Run("press MainMenu.UpdateMenu 6", printer);
 		Assert.Equal(new Color(1, 0, 0), menu.hardButton.color);
 
 		Play.ToMainMenu(prefs);
+		printer.Print();
+		screen.GetStringBuilder().Clear();
+		printer.Reset();
+		printer.Print();
+		Assert.Contains("value lookSlider: 0.9\nvalue resSlider: 1.4\ntoggle musicToggle: off\ntoggle sfxToggle: on\n", screen.ToString().Replace("\r", ""));
 		PlayerSettings settings = Play.Get<PlayerSettings>();
 		Assert.Equal(3, settings.difficulty);
 		Assert.Equal(1, settings.graphicsLevel);
@@ -42,7 +51,9 @@ public class MenuTests
 		Assert.True(settings.sfxEnabled);
 		Assert.False(Play.Get<MainMenu>().musicToggle.isOn);
 
-		Play.Get<MainMenu>().DefaultSettings();
+		Commands.Run("press MainMenu.DefaultSettings", printer);
+		printer.Print();
+		Assert.Contains("value lookSlider: 0.5\nvalue resSlider: 1\ntoggle musicToggle: on\n", screen.ToString().Replace("\r", ""));
 		Play.ToMainMenu(prefs);
 		settings = Play.Get<PlayerSettings>();
 		Assert.Equal(2, settings.difficulty);
@@ -75,26 +86,27 @@ public class MenuTests
 		Assert.Empty(Engine.GuiDraws);
 	}
 
+	// The fingers on the menu camera, and the screen showing where it looks and how far.
 	[Fact]
 	public void TouchCameraPansWithOneFingerAndZoomsWithTwo()
 	{
 		Play.ToMainMenu();
 		Camera camera = Play.Get<Camera>();
-		Engine.touches.Add(new Touch { position = new Vector2(400, 240) });
-		Engine.Frame();
-		Engine.touches[0] = new Touch { position = new Vector2(300, 240) };
-		Engine.Frame();
+		StringWriter screen = new StringWriter();
+		ScreenPrinter printer = new ScreenPrinter(screen);
+		printer.Print();
+		Commands.Run("touch 400 240", printer);
+		Commands.Run("touch 300 240", printer);
+		printer.Print();
 		Assert.True(camera.transform.position.x > 0);
+		Assert.EndsWith("camera Menu Camera: " + camera.transform.position + " size 5" + System.Environment.NewLine, screen.ToString());
 
-		Engine.touches.Clear();
-		Engine.Frame();
-		Engine.touches.Add(new Touch { position = new Vector2(300, 240) });
-		Engine.touches.Add(new Touch { position = new Vector2(500, 240) });
-		Engine.Frame();
+		Commands.Run("release", printer);
+		Commands.Run("touch 300 240 500 240", printer);
 		float size = camera.orthographicSize;
-		Engine.touches[0] = new Touch { position = new Vector2(200, 240) };
-		Engine.touches[1] = new Touch { position = new Vector2(600, 240) };
-		Engine.Frame();
+		Commands.Run("touch 200 240 600 240", printer);
+		printer.Print();
 		Assert.Equal(size / 2, camera.orthographicSize, 3);
+		Assert.EndsWith(" size 2.5" + System.Environment.NewLine, screen.ToString());
 	}
 }

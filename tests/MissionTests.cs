@@ -106,7 +106,8 @@ public class MissionTests
 		return int.Parse(Engine.GuiDraws.Last(d => d.text != null && d.text.StartsWith("$")).text.Substring(1));
 	}
 
-	// A bot dies once: a second hit does not count again; the player's own side's dead never count.
+	// The fire button hits a robber in play: a bot dies once, a second shot finds none; the player's own side's dead
+	// never count, and a robber not yet come in can't be shot.
 	[Fact]
 	public void ABotDiesOnceAndOnlyTheEnemysDeadCount()
 	{
@@ -114,8 +115,9 @@ public class MissionTests
 		PlayerStats player = cop.Player.GetComponent<PlayerStats>();
 		int kills = player.kills;
 		cop.SWATAI[0].GetHit(110, 0);
-		cop.RobberAI[3].GetHit(110, 0);
-		cop.RobberAI[3].GetHit(110, 0);
+		Assert.Null(Commands.Run("shoot 3", null));
+		Assert.Equal("no bot 3", Commands.Run("shoot 3", null));
+		Assert.Equal("no bot 14", Commands.Run("shoot 14", null));
 		Assert.Equal(kills + 1, player.kills);
 		Assert.Equal("BOT_Die", cop.Robbers[3].GetComponent<Animation>().playing);
 	}
@@ -191,13 +193,13 @@ public class MissionTests
 		Assert.DoesNotContain(Engine.GuiDraws, d => d.texture == "flashTexture");
 	}
 
-	// Instantiates the scene's grenade of that type at a spot, with the player away from the robbers' guns until
-	// just before it goes off, then at his spot; returns once it has exploded.
+	// Throws the grenade of that type to a spot as the grenade button does, with the player away from the robbers' guns
+	// until just before it goes off, then at his spot; returns once it has exploded.
 	static void Throw(int type, PlayerStats player, Vector3 at, Vector3 playerAt)
 	{
-		Grenade prefab = Engine.Objects.Select(go => go.GetComponent<Grenade>()).First(g => g != null && g.type == type);
 		player.transform.position = new Vector3(200, 0, 0);
-		Grenade grenade = Object.Instantiate(prefab, at, Quaternion.identity);
+		Commands.Run("throw " + type + " " + at.x + " " + at.z, null);
+		Grenade grenade = Engine.Objects.Select(go => go.GetComponent<Grenade>()).Last(g => g != null && g.gameObject.activeInHierarchy);
 		Engine.Run(3.8f);
 		player.transform.position = playerAt;
 		Play.Until(() => grenade == null, 1);

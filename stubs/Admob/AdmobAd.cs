@@ -1,4 +1,5 @@
-// Stand-in for the AdMob plug-in's AdmobAd: the banner and the interstitial kept as state, no ads, no network.
+// Stand-in for the AdMob plug-in's AdmobAd: the banner and the interstitial kept as state and told to the log (the
+// screen's ad), no ads, no network.
 using UnityEngine;
 
 public class AdmobAd
@@ -21,6 +22,7 @@ public class AdmobAd
 		if (bannerShown)
 			return;
 		bannerShown = true;
+		Debug.Log("ad: banner shown");
 		AdmobAdAgent.Raise(AdmobAdAgent.ReceiveAd);
 		AdmobAdAgent.Raise(AdmobAdAgent.AdShown);
 	}
@@ -30,6 +32,7 @@ public class AdmobAd
 		if (!bannerShown)
 			return;
 		bannerShown = false;
+		Debug.Log("ad: banner hidden");
 		AdmobAdAgent.Raise(AdmobAdAgent.AdHidden);
 	}
 
@@ -45,6 +48,7 @@ public class AdmobAd
 			return;
 		interstitialLoaded = false;
 		interstitialShown = true;
+		Debug.Log("ad: interstitial shown");
 		AdmobAdAgent.Raise(AdmobAdAgent.PresentScreenInterstitial);
 	}
 

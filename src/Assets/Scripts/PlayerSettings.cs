@@ -33,6 +33,9 @@ public class PlayerSettings : MonoBehaviour {
 	{
 		// 0 logo, 1 main menu, 2 lobby: every other level is a mission
 		isPlaying = level > 2;
+		// the interstitial comes in during the mission and waits for the lobby
+		if(isPlaying)
+			CreateInterstitialAd();
 	}
 
 	public void ShowAdmobBanner()
