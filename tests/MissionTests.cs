@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +14,60 @@ public class MissionTests
 	static MissionTests()
 	{
 		Engine.Log += line => log.Add(line);
+	}
+
+	// Each mission, for either team, played on easy by the host's commands as the README's table has it ("shoot a..b"
+	// shoots each in turn): to "Mission Passed", then the main menu.
+	public static IEnumerable<object[]> PlayedThrough()
+	{
+		yield return new object[] { 1, Cop, "wait 0.1; move 0 -100; wait 2; shoot 0..4; wait 0.5; shoot 5..6; wait 0.5; move 0 20; wait 0.1; move 0 -100; wait 0.5; shoot 7..8; wait 0.5; shoot 9; wait 0.5; shoot 10..12; wait 0.5; shoot 13..14" };
+		yield return new object[] { 1, Robber, "wait 0.1; move 12 -17; wait 40; move 0 -60; wait 3; shoot 0; shoot 1; shoot 5; wait 0.5; shoot 2..4; shoot 10; wait 0.5; move 0 10; wait 0.1; move 0 -60; wait 0.5; shoot 6..8; wait 0.5; shoot 9; wait 0.5; shoot 11..12; wait 0.5; shoot 13..14" };
+		yield return new object[] { 2, Cop, "wait 1.5; shoot 0..6; move 0 10; shoot 7..14" };
+		yield return new object[] { 2, Robber, "wait 0.1; move 20 80; wait 27; shoot 0..2; move 20 95; wait 1; shoot 3..10; move 20 64; shoot 11..14" };
+		yield return new object[] { 3, Cop, "wait 1.2; shoot 0..3; move 93 -60; shoot 4..5; move 71 -60; move 67 -60; shoot 6..7; move 57 -60; shoot 8..9; move 35 -60; shoot 10..12; move 15 -75; shoot 13..14" };
+		yield return new object[] { 3, Robber, "wait 0.1; move 10 -70; wait 2; move 10 -80; wait 2; " + string.Concat(Enumerable.Repeat("click theButton; ", 20))
+			+ "shoot 0..1; wait 1.5; shoot 2..3; move 25 -65; shoot 4..5; move 35 -65; shoot 6..8; move 55 -65; shoot 9..10; move 80 -65; shoot 11..12; move 96 -65; shoot 13..14" };
+		yield return new object[] { 4, Cop, "wait 2; shoot 0..1; move 0 -5; move 0 0; shoot 2..7; move -20 -8; move 0 0; shoot 8..12; move -31 0; move 0 0; shoot 13..14" };
+		yield return new object[] { 4, Robber, "wait 2; move -80 0; wait 35; move 0 0" };
+		yield return new object[] { 5, Cop, "wait 0.1; move 0 -100; wait 2; shoot 0..3; wait 0.5; move 0 20; wait 0.1; move 0 -100; wait 0.5; shoot 4..6; wait 0.5; shoot 7; wait 0.5; shoot 8..10; wait 0.5; shoot 11; wait 0.5; shoot 12; wait 0.5; shoot 13..16" };
+		yield return new object[] { 5, Robber, "wait 0.1; move 17 26; wait 40; move 17 60; wait 3; shoot 0..3; wait 0.5; shoot 4..5; wait 0.5; shoot 6..8; wait 0.5; move 17 38; wait 0.1; move 17 60; wait 0.5; shoot 9..10; wait 0.5; shoot 11..13; wait 0.5; shoot 14; wait 0.5; shoot 15..16; wait 0.5; shoot 17" };
+		yield return new object[] { 6, Cop, "wait 2; shoot 0..1; move -11 0; move 0 0; shoot 2..4; shoot 11; shoot 5..10; shoot 12..14" };
+		yield return new object[] { 6, Robber, "wait 2; move -5 -8; click theButton; move -25 -25; wait 40; shoot 0..3; move -19.8 -26.8; wait 28; move -10 -20; shoot 4..5; move 11 0; move -10 -20; shoot 6..10; move 26 0; move -10 -20; shoot 11..14" };
+	}
+
+	[Theory, MemberData(nameof(PlayedThrough))]
+	public void EachMissionIsPlayedThroughToMissionPassed(int mission, int team, string commands)
+	{
+		Play.ToMainMenu();
+		StringWriter screen = new StringWriter();
+		ScreenPrinter printer = new ScreenPrinter(screen);
+		Random.InitState(1);
+		string menu = "press MainMenu.UpdateMenu 1; press MainMenu.UpdateMenu " + team + "; "
+			+ string.Concat(Enumerable.Repeat("press MainMenu.MissionSelect 2; ", mission - 1)) + "press MainMenu.StartMission; tap Skip; ";
+		foreach (string command in (menu + commands).Split("; "))
+		{
+			string[] words = command.Split(' ');
+			if (words[0] == "wait")     // in game time: the host's wait keeps to the clock
+				for (float waited = 0; waited < float.Parse(words[1]) - 0.001f; waited += 0.02f)
+				{
+					Engine.Frame();
+					printer.Print();
+				}
+			else if (words[0] == "shoot" && words[1].Contains(".."))
+				for (int bot = int.Parse(words[1].Split("..")[0]); bot <= int.Parse(words[1].Split("..")[1]); bot++)
+					Commands.Run("shoot " + bot, printer);
+			else
+				Commands.Run(command, printer);
+			printer.Print();
+		}
+		for (float waited = 0; Application.loadedLevel != Scenes.MainMenu && waited < 6; waited += 0.02f)
+		{
+			Engine.Frame();
+			printer.Print();
+		}
+		Assert.Contains("text bigInfoText: Mission Passed", screen.ToString());
+		Assert.DoesNotContain("Mission Failed", screen.ToString());
+		Assert.Equal(Scenes.MainMenu, Application.loadedLevel);
 	}
 
 	// The mission scripts set the robbers' reaction by difficulty; at 20 m a hard robber's every shot lands, an easy one's seldom.
