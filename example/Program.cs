@@ -144,8 +144,8 @@ public static class Commands
 				GameObject.FindGameObjectWithTag("Multiplayer Manager").GetComponent<MultiplayerManager>().JoinServer(address[0], int.Parse(address[1]));
 				break;
 			case "throw":
-				// the grenade button of the player's weapon (not in this code): the level's grenade to x, z, networked on
-				// the network
+				// the grenade button of the player's weapon (not in this code): the level's grenade to x, z (a networked one
+				// while on the network)
 				string[] to = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 				MultiplayerManager manager = GameObject.FindGameObjectWithTag("Multiplayer Manager").GetComponent<MultiplayerManager>();
 				bool online = Network.peerType != NetworkPeerType.Disconnected;
