@@ -44,15 +44,20 @@ public class MissionTests
 		Random.InitState(1);
 		string menu = "press MainMenu.UpdateMenu 1; press MainMenu.UpdateMenu " + team + "; "
 			+ string.Concat(Enumerable.Repeat("press MainMenu.MissionSelect 2; ", mission - 1)) + "press MainMenu.StartMission; tap Skip; ";
+		// frames in game time (the host's wait keeps to the clock), printed, until that long or done
+		void Frames(float seconds, System.Func<bool> done)
+		{
+			for (float waited = 0; waited < seconds - 0.001f && !done(); waited += 0.02f)
+			{
+				Engine.Frame();
+				printer.Print();
+			}
+		}
 		foreach (string command in (menu + commands).Split("; "))
 		{
 			string[] words = command.Split(' ');
-			if (words[0] == "wait")     // in game time: the host's wait keeps to the clock
-				for (float waited = 0; waited < float.Parse(words[1]) - 0.001f; waited += 0.02f)
-				{
-					Engine.Frame();
-					printer.Print();
-				}
+			if (words[0] == "wait")
+				Frames(float.Parse(words[1]), () => false);
 			else if (words[0] == "shoot" && words[1].Contains(".."))
 				for (int bot = int.Parse(words[1].Split("..")[0]); bot <= int.Parse(words[1].Split("..")[1]); bot++)
 					Commands.Run("shoot " + bot, printer);
@@ -60,11 +65,7 @@ public class MissionTests
 				Commands.Run(command, printer);
 			printer.Print();
 		}
-		for (float waited = 0; Application.loadedLevel != Scenes.MainMenu && waited < 6; waited += 0.02f)
-		{
-			Engine.Frame();
-			printer.Print();
-		}
+		Frames(6, () => Application.loadedLevel == Scenes.MainMenu);
 		Assert.Contains("text bigInfoText: Mission Passed", screen.ToString());
 		Assert.DoesNotContain("Mission Failed", screen.ToString());
 		Assert.Equal(Scenes.MainMenu, Application.loadedLevel);
@@ -253,7 +254,7 @@ public class MissionTests
 	static void Throw(int type, PlayerStats player, Vector3 at, Vector3 playerAt)
 	{
 		player.transform.position = new Vector3(200, 0, 0);
-		Commands.Run("throw " + type + " " + at.x + " " + at.z, null);
+		Commands.Run(System.FormattableString.Invariant($"throw {type} {at.x} {at.z}"), null);
 		Grenade grenade = Engine.Objects.Select(go => go.GetComponent<Grenade>()).Last(g => g != null && g.gameObject.activeInHierarchy);
 		Engine.Run(3.8f);
 		player.transform.position = playerAt;
