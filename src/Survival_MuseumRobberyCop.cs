@@ -134,7 +134,7 @@ public GUIStyle skipStyle;
 			GUI.color = new Color (1, 1, 1, 1f);
 			GUI.DrawTexture(new Rect (0, 0, Screen.width, Screen.height), secgui2);
 		
-			if (GUI.Button(new Rect (Screen.width/2 - 200*playerSettings.GUIResolution/2, 10, 200*playerSettings.GUIResolution, 150*playerSettings.GUIResolution), "Skip", skipStyle))
+			if (currentEvent < 3 && GUI.Button(new Rect (Screen.width/2 - 200*playerSettings.GUIResolution/2, 10, 200*playerSettings.GUIResolution, 150*playerSettings.GUIResolution), "Skip", skipStyle))
 			{
 				currentEvent = 2;
 				nextEventIn = Time.time;				

@@ -191,6 +191,51 @@ public class CoopTests
 		}
 	}
 
+	// A real robber client (the host program) at the bet center walks up to each door, away and back before it clicks:
+	// the glass cracks and the safe starts unlocking once a click.
+	[Fact]
+	public void ARobberClientsClickAtADoorItCameBackToRunsOnce()
+	{
+		MultiplayerManager manager = Play.Host(11);
+		BetRpcs rpcs = manager.gameObject.AddComponent<BetRpcs>();
+		using (PeerProcess ann = new PeerProcess(typeof(Program).Assembly.Location, "--prefs", Path.GetTempFileName(), "--master", "http://127.0.0.1:1/"))
+		{
+			foreach (string line in new[] { "wait 7", "type mpName Ann", "press MainMenu.UpdateMenu 13", "join 127.0.0.1 " + manager.port })
+				ann.Send(line);
+			Play.WaitReal(() => manager.gamePlayers == "Ann", 30);
+			manager.nView.RPC("Client_UpdateGameInfo", RPCMode.All, "-", 6, 2, "Ann");     // the bet center, the robbers
+			ann.Send("press Lobby.IamReady");
+			Play.WaitReal(() => manager.betRobberyRobber != null && manager.betRobberyRobber.currentEvent == 4, 30);     // started
+
+			ann.Send("move -5 -10");
+			ann.WaitFor("on: crackButton");
+			foreach (string line in new[] { "5 5", "-5 -10", "5 5", "-5 -10" })
+				ann.Send("move " + line + "\nwait 0.1");
+			ann.Send("click theButton");
+			Play.WaitReal(() => rpcs.cracks > 0);
+			ann.Send("move -12.7 -24.6\nwait 0.1");      // the second door opens
+			foreach (string line in new[] { "-17.8 -21.7", "0 0", "-17.8 -21.7", "0 0", "-17.8 -21.7" })
+				ann.Send("move " + line + "\nwait 0.1");
+			ann.Send("click theButton\nwait 0.5");
+			Play.WaitReal(() => rpcs.unlocks > 0);
+			Engine.Run(0.2f);
+			Assert.Equal(1, rpcs.cracks);
+			Assert.Equal(1, rpcs.unlocks);
+		}
+	}
+
+	// Counts the bet center robbers' RPCs as the server gets them.
+	class BetRpcs : MonoBehaviour
+	{
+		public int cracks, unlocks;
+
+		[RPC]
+		void CrackBetGlassDoor() { cracks++; }
+
+		[RPC]
+		void StartUnlockingI() { unlocks++; }
+	}
+
 	// Co-op hosted from the menu on a free port; the players registered in the lobby and ready for the mission and team;
 	// its level up with its bots made.
 	static MultiplayerManager HostMission(int mission, Teams team, params NetworkPlayer[] players)

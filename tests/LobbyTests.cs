@@ -29,8 +29,11 @@ public class LobbyTests
 			lobby.chatInput.text = "hi";
 			lobby.SendChatMessageToServer();
 			Play.WaitReal(() => lobby.chat.chatLines[0].text == "Bob: hi");     // back from the server
-			server.WaitFor("text Chat line 0: Bob: hi");
-			Assert.Null(lobby.chat.chatLines[1].text);
+			lobby.chatInput.text = "cocktails at the Dickens";     // a filtered word inside another is no filtered word
+			lobby.SendChatMessageToServer();
+			Play.WaitReal(() => lobby.chat.chatLines[0].text == "Bob: cocktails at the Dickens");
+			server.WaitFor("text Chat line 1: Bob: hi");
+			Assert.Null(lobby.chat.chatLines[2].text);
 			Assert.False(server.Saw("text Chat line 0: Bob: you suck"));
 
 			lobby.SendDisconnectRequest();

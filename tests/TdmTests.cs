@@ -124,6 +124,12 @@ public class TdmTests
 		Assert.True(manager.matchStarted);
 		Assert.Equal(0, Player(manager, "Ann").kills);
 		Assert.True(Player(manager, "Dan").alive);
+
+		MPPlayerSettings bobBody = Body(manager, bob, 1);
+		Engine.Broadcast("OnPlayerDisconnected", bob);      // Bob leaves while Dan still stands: his body goes too
+		Engine.Frame();
+		Assert.True(manager.matchStarted);
+		Assert.True(bobBody == null);
 	}
 
 	// TDM hosted from the menu on a free port: the server's team deathmatch level, no match ended in the last 10 s.

@@ -749,7 +749,7 @@ public class MPAI : MonoBehaviour
 					currentAnim = 4;
 				}
 
-				if(currentPosition != Vector3.zero  && currentRotation != Quaternion.identity)
+				if(currentPosition != Vector3.zero)
 				{
 					transform.localPosition = Vector3.Lerp(transform.localPosition, currentPosition, 20 * Time.deltaTime);
 					transform.localRotation = Quaternion.Lerp(transform.localRotation, currentRotation, 20 * Time.deltaTime); 

@@ -124,7 +124,7 @@ public class CasinoRobberyCop : MonoBehaviour {
 			GUI.color = new Color(1f, 1f, 1f, 1f);
 			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), secgui2);
 			
-			if (GUI.Button(new Rect(Screen.width/2-200*playerSettings.GUIResolution/2, 10, 200*playerSettings.GUIResolution, 150*playerSettings.GUIResolution), "Skip", skipStyle)) {
+			if (currentEvent < 3 && GUI.Button(new Rect(Screen.width/2-200*playerSettings.GUIResolution/2, 10, 200*playerSettings.GUIResolution, 150*playerSettings.GUIResolution), "Skip", skipStyle)) {
 				
 				nextEventIn = Time.time;
 				currentEvent = 2;

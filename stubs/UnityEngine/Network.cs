@@ -144,7 +144,7 @@ namespace UnityEngine
     public static class Network
     {
         // The messages between peers: a byte for the kind, then its fields.
-        private const byte Welcome = 1, Call = 2, Spawn = 3, State = 4, DropGroup = 5, Bye = 6;
+        private const byte Welcome = 1, Call = 2, Spawn = 3, State = 4, DropGroup = 5, Bye = 6, DropOwner = 7;
         private const int SceneIds = 10000, OwnerIds = 10000000;
 
         // One TCP connection: a client's to the server, or the server's to one client.
@@ -170,7 +170,15 @@ namespace UnityEngine
         private static TcpListener listener;
         private static Link server;             // a client's link
         private static readonly List<Link> clients = new List<Link>();      // the server's links
-        private static readonly List<KeyValuePair<int, byte[]>> buffer = new List<KeyValuePair<int, byte[]>>();  // by group
+        private static readonly List<Kept> buffer = new List<Kept>();
+
+        // A buffered message, by group and the player it came from.
+        private class Kept
+        {
+            internal int group;
+            internal NetworkPlayer sender;
+            internal byte[] data;
+        }
         private static int maxConnections;
         private static int lastPlayer;
         private static int lastViewId;
@@ -299,12 +307,33 @@ namespace UnityEngine
         public static void RemoveRPCsInGroup(int group)
         {
             if (isServer)
-                buffer.RemoveAll(entry => entry.Key == group);
+                buffer.RemoveAll(entry => entry.group == group);
             else if (isClient)
             {
                 var w = Message(DropGroup);
                 w.Write(group);
                 Send(server, Bytes(w));
+            }
+        }
+
+        // The buffered messages that came from the player (the server's call).
+        public static void RemoveRPCs(NetworkPlayer sender)
+        {
+            if (isServer)
+                buffer.RemoveAll(entry => entry.sender == sender);
+        }
+
+        // The objects whose views the player owns, here and, from the server, on every client.
+        public static void DestroyPlayerObjects(NetworkPlayer owner)
+        {
+            foreach (NetworkView view in Engine.Components<NetworkView>())
+                if (view.viewID.owner == owner && !view.transform.Root.gameObject.isPrefab)
+                    Object.Destroy(view.gameObject);
+            if (isServer)
+            {
+                var w = Message(DropOwner);
+                WritePlayer(w, owner);
+                Pass(Bytes(w), -1, null, null);
             }
         }
 
@@ -509,6 +538,9 @@ namespace UnityEngine
                 case DropGroup:
                     RemoveRPCsInGroup(r.ReadInt32());
                     break;
+                case DropOwner:
+                    DestroyPlayerObjects(ReadPlayer(r));
+                    break;
                 case Call:
                     ReceiveCall(a, r);
                     break;
@@ -534,8 +566,8 @@ namespace UnityEngine
             var w = Message(Welcome);
             WritePlayer(w, link.player);
             Send(link, Bytes(w));
-            foreach (var entry in buffer)
-                Send(link, entry.Value);
+            foreach (Kept entry in buffer)
+                Send(link, entry.data);
             Engine.Broadcast("OnPlayerConnected", link.player);
         }
 
@@ -563,7 +595,7 @@ namespace UnityEngine
                 if (link != from && (view == null || view.InScope(link.player)))
                     Send(link, data);
             if (group >= 0)
-                buffer.Add(new KeyValuePair<int, byte[]>(group, data));
+                buffer.Add(new Kept { group = group, sender = from?.player ?? player, data = data });
         }
 
         private static bool Buffered(RPCMode mode) => mode == RPCMode.OthersBuffered || mode == RPCMode.AllBuffered;

@@ -80,6 +80,12 @@ namespace UnityEngine.Events
             listeners.Remove(call);
         }
 
+        // The listeners added in play; the scene's wiring stays.
+        public void RemoveAllListeners()
+        {
+            listeners.RemoveAll(call => !persistent.Contains(call));
+        }
+
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToArray())

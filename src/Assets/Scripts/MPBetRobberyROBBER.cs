@@ -287,6 +287,7 @@ public class MPBetRobberyROBBER : MonoBehaviour {
             if (crackButton.activeSelf == false && Vector3.Distance(Player.transform.position, firstDoor.transform.position) < 3)
             {
                 crackButton.SetActive(true);
+                crackButton.GetComponent<TDLBA1>().theButton.onClick.RemoveAllListeners();
                 crackButton.GetComponent<TDLBA1>().theButton.onClick.AddListener(() => { CrackGlass(); });
             }
             else if (crackButton.activeSelf == true && Vector3.Distance(Player.transform.position, firstDoor.transform.position) >= 3)
@@ -371,6 +372,7 @@ public class MPBetRobberyROBBER : MonoBehaviour {
             if (hackButton.activeSelf == false && Vector3.Distance(Player.transform.position, safeDoor.transform.position) < 3)
             {
                 hackButton.SetActive(true);
+                hackButton.GetComponent<TDLBA1>().theButton.onClick.RemoveAllListeners();
                 hackButton.GetComponent<TDLBA1>().theButton.onClick.AddListener(() => { StartUnlocking(); });
             }
             else if (hackButton.activeSelf == true && Vector3.Distance(Player.transform.position, safeDoor.transform.position) >= 3)

@@ -170,7 +170,7 @@ public class MainMenu : MonoBehaviour {
 
 	public void SelectTop(int type)
 	{
-	if(topType != type && loadingMsg.activeSelf == false)
+	if(topType != type && (loadingMsg.activeSelf == false || loadingMsg.GetComponent<Text>().text != "Loading..."))
 {
 	topType = type;
 		monthly.color = Color.white;

@@ -22,6 +22,10 @@ public class MasterServerTools : MonoBehaviour
         {
             serverOffline = true;
         }
+        else
+        {
+            serverOffline = false;
+        }
     }
 
     public IEnumerator SendServerPulse(int serverId, int status, int players)
@@ -32,6 +36,10 @@ public class MasterServerTools : MonoBehaviour
         if (www.text != "1succes")
         {
             masterServerFails = masterServerFails + 1;
+        }
+        else
+        {
+            masterServerFails = 0;
         }
     }
 }

@@ -163,6 +163,8 @@ public class MultiplayerManager : MonoBehaviour {
 
 	void OnPlayerDisconnected (NetworkPlayer player)
 	{
+		Network.RemoveRPCs(player);
+		Network.DestroyPlayerObjects(player);
 		playersList.RemoveAll(p => p.playerNetwork == player);
 		SendGameInfo();
 		if(lobby != null && AllReady())

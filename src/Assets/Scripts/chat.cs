@@ -42,18 +42,18 @@ public class Chat : MonoBehaviour
 
     int Filter(string text)
     {
-        text = text.ToLower();
+        text = " " + System.Text.RegularExpressions.Regex.Replace(text.ToLower(), "[^a-z0-9]+", " ") + " ";
         if (
-                text.Contains("fuck")
-                || text.Contains("suck")
-                || text.Contains("dick")
-                || text.Contains("pussy")
-                || text.Contains("jizz")
-                || text.Contains("boobs")
-                || text.Contains("cunt")
-                || text.Contains("cock")
-                || text.Contains("cum")
-                || text.Contains("blowjob")
+                text.Contains(" fuck ")
+                || text.Contains(" suck ")
+                || text.Contains(" dick ")
+                || text.Contains(" pussy ")
+                || text.Contains(" jizz ")
+                || text.Contains(" boobs ")
+                || text.Contains(" cunt ")
+                || text.Contains(" cock ")
+                || text.Contains(" cum ")
+                || text.Contains(" blowjob ")
                 )
         {
             return 1;

@@ -161,7 +161,7 @@ public class TDMLevel : MonoBehaviour {
 				if(time > 0)
 				{
 					string minutes = Mathf.Floor( time / 60 ).ToString( "00" );
-					string seconds = ( time % 60 ).ToString( "00" );
+					string seconds = Mathf.Floor( time % 60 ).ToString( "00" );
 					infoMessages[1].text = "Please wait until the current match end!\n"+minutes+":"+seconds;
 				}
 			}
@@ -221,6 +221,8 @@ public class TDMLevel : MonoBehaviour {
 			if(!localPause)
 			{
 				localPause = true;
+				resumeButton.onClick.RemoveAllListeners();
+				disconnectButton.onClick.RemoveAllListeners();
 			    resumeButton.onClick.AddListener(()=>{
 					unPauseGame();
 				});
