@@ -153,11 +153,8 @@ public class CoopTests
 	public void AClientPlaysTheBankThroughToTheLobby()
 	{
 		MultiplayerManager manager = Play.Host(11);
-		using (PeerProcess ann = new PeerProcess(typeof(Program).Assembly.Location, "--prefs", Path.GetTempFileName(), "--master", "http://127.0.0.1:1/"))
+		using (PeerProcess ann = AnnInTheLobby(manager))
 		{
-			foreach (string line in new[] { "wait 7", "type mpName Ann", "press MainMenu.UpdateMenu 13", "join 127.0.0.1 " + manager.port })
-				ann.Send(line);
-			Play.WaitReal(() => manager.gamePlayers == "Ann", 30);
 			ann.Send("press Lobby.IamReady");
 			Play.WaitReal(() => manager.bankRobberyCop != null);
 			MPBankRobberyCOP cop = manager.bankRobberyCop;
@@ -198,11 +195,8 @@ public class CoopTests
 	{
 		MultiplayerManager manager = Play.Host(11);
 		BetRpcs rpcs = manager.gameObject.AddComponent<BetRpcs>();
-		using (PeerProcess ann = new PeerProcess(typeof(Program).Assembly.Location, "--prefs", Path.GetTempFileName(), "--master", "http://127.0.0.1:1/"))
+		using (PeerProcess ann = AnnInTheLobby(manager))
 		{
-			foreach (string line in new[] { "wait 7", "type mpName Ann", "press MainMenu.UpdateMenu 13", "join 127.0.0.1 " + manager.port })
-				ann.Send(line);
-			Play.WaitReal(() => manager.gamePlayers == "Ann", 30);
 			manager.nView.RPC("Client_UpdateGameInfo", RPCMode.All, "-", 6, 2, "Ann");     // the bet center, the robbers
 			ann.Send("press Lobby.IamReady");
 			Play.WaitReal(() => manager.betRobberyRobber != null && manager.betRobberyRobber.currentEvent == 4, 30);     // started
@@ -234,6 +228,16 @@ public class CoopTests
 
 		[RPC]
 		void StartUnlockingI() { unlocks++; }
+	}
+
+	// A real client, the host program as Ann, joined from its menu and registered in the server's lobby.
+	static PeerProcess AnnInTheLobby(MultiplayerManager manager)
+	{
+		PeerProcess ann = new PeerProcess(typeof(Program).Assembly.Location, "--prefs", Path.GetTempFileName(), "--master", "http://127.0.0.1:1/");
+		foreach (string line in new[] { "wait 7", "type mpName Ann", "press MainMenu.UpdateMenu 13", "join 127.0.0.1 " + manager.port })
+			ann.Send(line);
+		Play.WaitReal(() => manager.gamePlayers == "Ann", 30);
+		return ann;
 	}
 
 	// Co-op hosted from the menu on a free port; the players registered in the lobby and ready for the mission and team;
