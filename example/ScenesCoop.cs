@@ -354,7 +354,7 @@ public static partial class Scenes
 		// A world-space prompt with its button, off until the script shows it.
 		public GameObject Prompt(string name)
 		{
-			TDLBA1 prompt = Make<TDLBA1>(name, mission.transform, false);
+			DoorPrompt prompt = Make<DoorPrompt>(name, mission.transform, false);
 			prompt.theButton = Make<Button>("theButton", prompt.transform);
 			return prompt.gameObject;
 		}

@@ -163,8 +163,8 @@ public static partial class Scenes
 		Side robbers = new Side("robberMission", Teams.ROBBER, Vector3.zero, 0f, betCenter.robbersUI.transform);
 		BetRobberyRobber robber = robbers.Script<BetRobberyRobber>(robbers.Bots("SWATS", 15, Teams.COP, new Vector3(15, 0, 5), new Vector3(30, 0, 5)),
 			new Transform[0]);
-		robber.crackButton = Make<TDLBA1>("crackButton", robbers.root.transform, false).gameObject;
-		robber.crackButton.GetComponent<TDLBA1>().theButton = Make<Button>("theButton", robber.crackButton.transform);
+		robber.crackButton = Make<DoorPrompt>("crackButton", robbers.root.transform, false).gameObject;
+		robber.crackButton.GetComponent<DoorPrompt>().theButton = Make<Button>("theButton", robber.crackButton.transform);
 		SetBetDoors(robber, doors);
 		robber.alarm = Make<AudioSource>("alarm").gameObject;
 		robber.checkpoint1 = robbers.Spot("checkpoint1", new Vector3(0, 0, -5));
@@ -205,7 +205,7 @@ public static partial class Scenes
 			jewelry[i].transform.position = new Vector3(5 + i % 4 * 3.5f, i < 12 ? 1f : 5f, -76 - i / 4 * 5);
 		}
 		GameObject stealButton = Engine.Prefab("stealButton");
-		stealButton.AddComponent<TDLBA>().theButton = Make<Button>("theButton", stealButton.transform);
+		stealButton.AddComponent<JewelryPrompt>().theButton = Make<Button>("theButton", stealButton.transform);
 		SetField(robber, "jewelry", jewelry);
 		SetField(robber, "stealButton", stealButton);
 	}

@@ -365,16 +365,16 @@ public GUIStyle skipStyle;
 		
 		if (currentEvent == 6)
 		{
-			bool s = false;
+			bool swatDown = false;
 			if (SWATS[5] != null && SWATS[5].gameObject.active && SWATAI[5].health <= 0)
 			{
-				s = true;
+				swatDown = true;
 			}
 			if (SWATS[17] != null && SWATS[17].gameObject.active && SWATAI[17].health <= 0)
 			{
-				s = true;
+				swatDown = true;
 			}
-			if (s)
+			if (swatDown)
 			{
 				if (Player.transform.position.z <= checkpoints[2].transform.position.z)
 				{

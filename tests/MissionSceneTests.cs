@@ -71,7 +71,7 @@ public class MissionSceneTests
 
 		GameObject first = robber.stealButtonId;
 		Assert.Equal(robber.jewelry[0].transform.position.x, first.transform.position.x);
-		first.GetComponent<TDLBA>().theButton.onClick.Invoke();
+		first.GetComponent<JewelryPrompt>().theButton.onClick.Invoke();
 		Engine.Frame();
 		Assert.True(robber.jewelry[0] == null);
 		Assert.True(first == null);
@@ -81,7 +81,7 @@ public class MissionSceneTests
 		Assert.False(robber.swatTrucks[0].activeSelf);
 		for (int i = 1; i < robber.jewelry.Length; i++)
 		{
-			robber.stealButtonId.GetComponent<TDLBA>().theButton.onClick.Invoke();
+			robber.stealButtonId.GetComponent<JewelryPrompt>().theButton.onClick.Invoke();
 			Engine.Frame();
 		}
 		Engine.Frame();
@@ -105,7 +105,7 @@ public class MissionSceneTests
 		Engine.Frame();
 		Assert.True(robber.crackButton.activeSelf);
 
-		robber.crackButton.GetComponent<TDLBA1>().theButton.onClick.Invoke();
+		robber.crackButton.GetComponent<DoorPrompt>().theButton.onClick.Invoke();
 		Engine.Frame();
 		Assert.True(robber.firstDoorBroken.activeSelf);
 		Assert.False(robber.firstDoor.activeSelf);

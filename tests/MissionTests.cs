@@ -188,7 +188,7 @@ public class MissionTests
 		player.transform.position = robber.firstDoor.transform.position + new Vector3(0, 0, 2);
 		Play.Until(() => Vector3.Distance(partner.transform.position, player.transform.position) <= 3, 6);
 		Engine.Frame();
-		robber.crackButton.GetComponent<TDLBA1>().theButton.onClick.Invoke();
+		robber.crackButton.GetComponent<DoorPrompt>().theButton.onClick.Invoke();
 		player.transform.position = new Vector3(10, 0, 0);
 		Play.Until(() => Vector3.Distance(partner.transform.position, partner.navCheckpoint.position) < 0.1f, 10);
 		Engine.Run(0.5f);

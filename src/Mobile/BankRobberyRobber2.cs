@@ -151,7 +151,7 @@ public class BankRobberyRobber2 : MonoBehaviour {
 			{
 				for (int i=1; i<=ingotid; i++)
 				{
-					GUI.DrawTexture(new Rect(Screen.width/2 - (280) + 80*i, Screen.height/2-60, 80, 60), ingot);
+					GUI.DrawTexture(new Rect(Screen.width/2 - 280 + 80*i, Screen.height/2-60, 80, 60), ingot);
 				}
 				
 				if (stolenMoney-lastMoney>=8000)

@@ -255,8 +255,8 @@ public class BetRobberyRobber : MonoBehaviour
 			if(!crackButton.activeSelf && Vector3.Distance(Player.transform.position, firstDoor.transform.position) < 3)
 			{
 				crackButton.SetActive(true);					
-				crackButton.GetComponent<TDLBA1>().theButton.onClick.RemoveAllListeners();
-				crackButton.GetComponent<TDLBA1>().theButton.onClick.AddListener(() => CrackGlass());	
+				crackButton.GetComponent<DoorPrompt>().theButton.onClick.RemoveAllListeners();
+				crackButton.GetComponent<DoorPrompt>().theButton.onClick.AddListener(() => CrackGlass());	
 			}
 			else if(crackButton.activeSelf && Vector3.Distance(Player.transform.position, firstDoor.transform.position) >= 3)
 			{

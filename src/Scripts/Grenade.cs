@@ -45,7 +45,7 @@ public class Grenade : MonoBehaviour {
 	void Explode () {
 		Transform particle = Instantiate(explosionPrefab, transform.position, Quaternion.identity);
 		if(type == 1 && multiplayerManager.playerSettings.graphicsLevel != 1){
-			Transform grenadeSmokeEffect = Instantiate(grenadeSmoke, transform.position, Quaternion.identity);
+			Instantiate(grenadeSmoke, transform.position, Quaternion.identity);
 		}
 		
 		int backgroundLayer = 1 << 13; 
@@ -179,10 +179,10 @@ public class Grenade : MonoBehaviour {
 		} else{
 			if(nView.isMine){
 				if(type == 1){
-					UnityEngine.Network.RemoveRPCsInGroup(multiplayerManager.grenadeGroup);
+					Network.RemoveRPCsInGroup(multiplayerManager.grenadeGroup);
 				}
 				if(type == 2){
-					UnityEngine.Network.RemoveRPCsInGroup(multiplayerManager.stunGroup);
+					Network.RemoveRPCsInGroup(multiplayerManager.stunGroup);
 				}
 			}
 			Destroy(gameObject);

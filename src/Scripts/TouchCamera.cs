@@ -49,14 +49,14 @@ public class TouchCamera : MonoBehaviour {
 				float newTouchDistance = newTouchVector.magnitude;
 	
 		
-				transform.position += transform.TransformDirection((Vector3)(((Vector2)oldTouchPositions[0]+(Vector2)oldTouchPositions[1]-screen) * GetComponent<Camera>().orthographicSize / (float)screen.y));
+				transform.position += transform.TransformDirection(((Vector2)oldTouchPositions[0]+(Vector2)oldTouchPositions[1]-screen) * GetComponent<Camera>().orthographicSize / screen.y);
 
-				transform.localRotation *= Quaternion.Euler(new Vector3(0,0,Mathf.Asin(Mathf.Clamp((oldTouchVector.y * newTouchVector.x - oldTouchVector.x * newTouchVector.y) / oldTouchDistance / newTouchDistance,-1f,1f)) / 0.01745329252f));
+				transform.localRotation *= Quaternion.Euler(new Vector3(0,0,Mathf.Asin(Mathf.Clamp((oldTouchVector.y * newTouchVector.x - oldTouchVector.x * newTouchVector.y) / oldTouchDistance / newTouchDistance,-1f,1f)) / Mathf.Deg2Rad));
 
 
 				GetComponent<Camera>().orthographicSize *= oldTouchDistance/newTouchDistance;
 
-				transform.position -= transform.TransformDirection((Vector3)((newTouchPositions[0]+newTouchPositions[1]-screen) * GetComponent<Camera>().orthographicSize / (float)screen.y));
+				transform.position -= transform.TransformDirection((newTouchPositions[0]+newTouchPositions[1]-screen) * GetComponent<Camera>().orthographicSize / screen.y);
 		
 				oldTouchPositions[0] = newTouchPositions[0];
 				oldTouchPositions[1] = newTouchPositions[1];

@@ -361,15 +361,15 @@ public class BankRobberyRobber : MonoBehaviour {
 			
 			currentEvent=5;
 			
-			for(int bu=0;bu<Robbers.Length;bu++){
-				if(bu==4){
-					RobberAI[bu].GetHit(110,0);
-					Instantiate(blood,Robbers[bu].transform.position,Quaternion.identity);	
-					Instantiate(blood,Robbers[bu].transform.position+new Vector3 (0,1.2F,0) ,Quaternion.identity);	
+			for(int x=0;x<Robbers.Length;x++){
+				if(x==4){
+					RobberAI[x].GetHit(110,0);
+					Instantiate(blood,Robbers[x].transform.position,Quaternion.identity);	
+					Instantiate(blood,Robbers[x].transform.position+new Vector3 (0,1.2F,0) ,Quaternion.identity);	
 					
 					nextEventIn=Time.time+0.5F;
 				}else{
-					Robbers[bu].gameObject.SetActive(false);
+					Robbers[x].gameObject.SetActive(false);
 				}
 			}
 			
@@ -408,7 +408,7 @@ public class BankRobberyRobber : MonoBehaviour {
 			currentEvent=9;
 		}
 		
-		if(currentEvent==9 && playerStats.kills>=10+1){
+		if(currentEvent==9 && playerStats.kills>=11){
 			currentEvent=10;
 			SWATS[12].gameObject.SetActive(true);
 			SWATS[11].gameObject.SetActive(true);

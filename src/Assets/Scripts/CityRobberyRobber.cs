@@ -213,7 +213,7 @@ public class CityRobberyRobber : MonoBehaviour {
 					
 					stealButtonId = Instantiate(stealButton, jewelry[jStolen].transform.GetComponent<Renderer>().bounds.center, Quaternion.identity) as GameObject;
 					stealButtonId.transform.position = new Vector3(stealButtonId.transform.position.x, 2.441185f, stealButtonId.transform.position.z);
-					stealButtonId.GetComponent<TDLBA>().theButton.onClick.AddListener(() => {StealJewelry();});
+					stealButtonId.GetComponent<JewelryPrompt>().theButton.onClick.AddListener(() => {StealJewelry();});
 					
 					Civilians.GetComponent<Animation>().Play("handsup 1");
 					RobberAI[0].Enemy = null;
@@ -470,7 +470,7 @@ public class CityRobberyRobber : MonoBehaviour {
 			}
 			
 			stealButtonId.transform.position = new Vector3(stealButtonId.transform.position.x, sty, stealButtonId.transform.position.z);
-			stealButtonId.GetComponent<TDLBA>().theButton.onClick.AddListener(() => {StealJewelry();});
+			stealButtonId.GetComponent<JewelryPrompt>().theButton.onClick.AddListener(() => {StealJewelry();});
 		}
 	}
 }

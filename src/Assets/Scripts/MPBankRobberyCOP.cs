@@ -360,10 +360,10 @@ public class MPBankRobberyCOP : MonoBehaviour
 
 			if(Network.isServer){
 				for(int i = 0; i < Robbers.Length; i++){
-					NetworkView tmnView =((Transform)Network.Instantiate(levelSettings.mpEnemy, new Vector3(-20,0,0), Quaternion.Euler(0, 30, 0),0)).gameObject.GetComponent<NetworkView>();
+					NetworkView tmpNView =((Transform)Network.Instantiate(levelSettings.mpEnemy, new Vector3(-20,0,0), Quaternion.Euler(0, 30, 0),0)).gameObject.GetComponent<NetworkView>();
 
 					foreach(PlayersList tmpPlayer in multiplayerManager.playersList){
-						tmnView.SetScope(tmpPlayer.playerNetwork, false);
+						tmpNView.SetScope(tmpPlayer.playerNetwork, false);
 					}
 				}
 			}

@@ -287,8 +287,8 @@ public class MPBetRobberyROBBER : MonoBehaviour {
             if (crackButton.activeSelf == false && Vector3.Distance(Player.transform.position, firstDoor.transform.position) < 3)
             {
                 crackButton.SetActive(true);
-                crackButton.GetComponent<TDLBA1>().theButton.onClick.RemoveAllListeners();
-                crackButton.GetComponent<TDLBA1>().theButton.onClick.AddListener(() => { CrackGlass(); });
+                crackButton.GetComponent<DoorPrompt>().theButton.onClick.RemoveAllListeners();
+                crackButton.GetComponent<DoorPrompt>().theButton.onClick.AddListener(() => { CrackGlass(); });
             }
             else if (crackButton.activeSelf == true && Vector3.Distance(Player.transform.position, firstDoor.transform.position) >= 3)
             {
@@ -372,8 +372,8 @@ public class MPBetRobberyROBBER : MonoBehaviour {
             if (hackButton.activeSelf == false && Vector3.Distance(Player.transform.position, safeDoor.transform.position) < 3)
             {
                 hackButton.SetActive(true);
-                hackButton.GetComponent<TDLBA1>().theButton.onClick.RemoveAllListeners();
-                hackButton.GetComponent<TDLBA1>().theButton.onClick.AddListener(() => { StartUnlocking(); });
+                hackButton.GetComponent<DoorPrompt>().theButton.onClick.RemoveAllListeners();
+                hackButton.GetComponent<DoorPrompt>().theButton.onClick.AddListener(() => { StartUnlocking(); });
             }
             else if (hackButton.activeSelf == true && Vector3.Distance(Player.transform.position, safeDoor.transform.position) >= 3)
             {
@@ -604,9 +604,9 @@ public class MPBetRobberyROBBER : MonoBehaviour {
         {
            NetworkView aiNetwork = tmpAI.GetComponent<NetworkView>();
 
-            foreach (PlayersList plyListI in multiplayerManager.playersList)
+            foreach (PlayersList player in multiplayerManager.playersList)
             {
-                aiNetwork.SetScope(plyListI.playerNetwork, true);
+                aiNetwork.SetScope(player.playerNetwork, true);
             }
         }
     }
@@ -617,11 +617,11 @@ public class MPBetRobberyROBBER : MonoBehaviour {
         {
             for (int x = 0; x < SWATS.Length; x++)
             {
-                NetworkView aiNetwork = ((Network.Instantiate(levelSettings.mpEnemy, new Vector3(-20, 0, 0), Quaternion.Euler(0, 30, 0), 0) as Transform).gameObject.GetComponent<NetworkView>() as NetworkView);
+                NetworkView aiNetwork = (Network.Instantiate(levelSettings.mpEnemy, new Vector3(-20, 0, 0), Quaternion.Euler(0, 30, 0), 0) as Transform).gameObject.GetComponent<NetworkView>();
 
-                foreach (PlayersList plyListI in multiplayerManager.playersList)
+                foreach (PlayersList player in multiplayerManager.playersList)
                 {
-                    aiNetwork.SetScope(plyListI.playerNetwork, false);
+                    aiNetwork.SetScope(player.playerNetwork, false);
                 }
             }
         }

@@ -564,7 +564,7 @@ public class MPCityRobberyROBBER : MonoBehaviour
 		jStolen = 0;
 		stealButtonId = Instantiate(stealButton, jewelry[jStolen].transform.GetComponent<Renderer>().bounds.center, Quaternion.identity);
 		stealButtonId.transform.position = new Vector3(stealButtonId.transform.position.x,2.441185f,stealButtonId.transform.position.z);
-		stealButtonId.GetComponent<TDLBA>().theButton.onClick.AddListener(delegate {StealJewelryS();});
+		stealButtonId.GetComponent<JewelryPrompt>().theButton.onClick.AddListener(delegate {StealJewelryS();});
 
 
 		Civilians.GetComponent<Animation>().Play("handsup 1");
@@ -594,13 +594,13 @@ public class MPCityRobberyROBBER : MonoBehaviour
 		if (jStolen < 20)
 		{
 			stealButtonId = Instantiate(stealButton, jewelry[jStolen].transform.GetComponent<Renderer>().bounds.center, Quaternion.identity);
-			float tmp = 2.44f;
+			float sty = 2.44f;
 			if (jStolen >= 12)
 			{
-				tmp = 6.28f;
+				sty = 6.28f;
 			}
-			stealButtonId.transform.position = new Vector3(stealButtonId.transform.position.x,tmp,stealButtonId.transform.position.z);
-			stealButtonId.GetComponent<TDLBA>().theButton.onClick.AddListener(delegate {StealJewelryS();});
+			stealButtonId.transform.position = new Vector3(stealButtonId.transform.position.x,sty,stealButtonId.transform.position.z);
+			stealButtonId.GetComponent<JewelryPrompt>().theButton.onClick.AddListener(delegate {StealJewelryS();});
 		}
 		
 	}

@@ -241,8 +241,7 @@ public class MainMenu : MonoBehaviour {
                 topRow = new TopPlayerInfo[0];
             }
             loadingMsg.SetActive(false);
-            string textRow = www.text;
-            string[] data = textRow.Split(',');
+            string[] data = www.text.Split(',');
             if (data.Length > 0)
             {
                 topRow = new TopPlayerInfo[10];
@@ -291,19 +290,15 @@ public class MainMenu : MonoBehaviour {
 		playerSettings.SavePlayerSettings();
 		}
 		string tRank;
-		string tRank2;
 
         if (tdmRank == 0)
         {
-            tRank2 = "???";
-            tRank = tRank2;
+            tRank = "???";
         }
         else
         {
-            tRank2 = tdmRank.ToString() + " | Kills: " + tdmRankKills.ToString();
-            tRank = tRank2;
+            tRank = tdmRank.ToString() + " | Kills: " + tdmRankKills.ToString();
         }
-        tRank = tRank2;
         mpInfo.text = "Nickname: " + playerSettings.multiplayerName + "\nTDM Global Rank: " + tRank;
 
         if (Time.time - lastRankUpdate > 100)
@@ -631,8 +626,7 @@ public class MainMenu : MonoBehaviour {
         else
         {
            
-            string textRow = www.text;
-            string[] data = textRow.Split(',');
+            string[] data = www.text.Split(',');
             if (data.Length <= 0)
             {
               

@@ -30,7 +30,7 @@ public class MasterServerTools : MonoBehaviour
 
     public IEnumerator SendServerPulse(int serverId, int status, int players)
     {
-        string url = multiplayerManager.playerSettings.db_Address + "masterserver.php?action=pulse" + "&serverid=" + serverId + "&status=" + status + "&players=" + players + "";
+        string url = multiplayerManager.playerSettings.db_Address + "masterserver.php?action=pulse" + "&serverid=" + serverId + "&status=" + status + "&players=" + players;
         WWW www = new WWW(url);
         yield return www;
         if (www.text != "1succes")

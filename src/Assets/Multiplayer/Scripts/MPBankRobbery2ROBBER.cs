@@ -589,9 +589,9 @@ public class MPBankRobbery2ROBBER : MonoBehaviour
 		
 		if(Network.isServer)
 		{
-			foreach(PlayersList pLevel in multiplayerManager.playersList)
+			foreach(PlayersList player in multiplayerManager.playersList)
 			{
-				nView.SetScope(pLevel.playerNetwork, true);
+				nView.SetScope(player.playerNetwork, true);
 			}
 		}
 	}
@@ -604,9 +604,9 @@ public class MPBankRobbery2ROBBER : MonoBehaviour
 			{
 				NetworkView tmpView = ((Transform)Network.Instantiate(levelSettings.mpEnemy, new Vector3(-20,0,0), Quaternion.Euler(0,30,0), 0)).gameObject.GetComponent<NetworkView>();
 				
-				foreach(PlayersList pLevel in multiplayerManager.playersList)
+				foreach(PlayersList player in multiplayerManager.playersList)
 				{
-					tmpView.SetScope(pLevel.playerNetwork, false);
+					tmpView.SetScope(player.playerNetwork, false);
 				}
 			}
 		}

@@ -150,9 +150,9 @@ public class MPCasinoRobberyROBBER : MonoBehaviour
 		{
 			if(stolenMoney < 2000000)
 			{
-				for(int wx = 1; wx <= ingotid; wx++)
+				for(int x = 1; x <= ingotid; x++)
 				{
-					GUI.DrawTexture(new Rect (Screen.width/2-280+80*wx, Screen.height/2-60, 80, 60), ingot);
+					GUI.DrawTexture(new Rect (Screen.width/2-280+80*x, Screen.height/2-60, 80, 60), ingot);
 				}
 
 				if(stolenMoney-lastMoney >= 8000)

@@ -498,8 +498,7 @@ public class MPBankRobberyROBBER : MonoBehaviour {
 		{
 			multiplayerManager.chat.getInputField();
 		}
-		string tmpMsg = "";
-		tmpMsg = playerSettings.multiplayerName+": "+multiplayerManager.chat.inputField.text;
+		string tmpMsg = playerSettings.multiplayerName+": "+multiplayerManager.chat.inputField.text;
 		multiplayerManager.nView.RPC("OnPlayerSendChatMessage",RPCMode.Server,2, tmpMsg);
 		
 		multiplayerManager.chat.inputField.text = string.Empty;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class TDLBA : MonoBehaviour {
+public class DoorPrompt : MonoBehaviour {
 
 	public Button theButton;
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class TDLBA1 : MonoBehaviour {
+public class JewelryPrompt : MonoBehaviour {
 
 	public Button theButton;
 }
