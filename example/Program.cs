@@ -21,7 +21,7 @@ public static class Program
 		Engine.Run(0.02f);
 		printer.Print();
 		// Typed lines come in on a thread of their own: while this peer is on the network the loop runs on in real
-		// time between them; disconnected, it waits for the next one, as before.
+		// time between them; disconnected, it waits for the next one.
 		BlockingCollection<string> lines = new BlockingCollection<string>();
 		new Thread(() =>
 		{
@@ -339,7 +339,7 @@ public class ScreenPrinter
 			Animation animation = go.GetComponent<Animation>();
 			if (animation != null && go.transform is RectTransform)
 			{
-				if (animation.playing != null && (!playing.TryGetValue(go, out string was2) || was2 != animation.playing))
+				if (animation.playing != null && (!playing.TryGetValue(go, out string shownClip) || shownClip != animation.playing))
 					output.WriteLine("play: " + go.name + " " + animation.playing);
 				playing[go] = animation.playing;
 			}

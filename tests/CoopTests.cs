@@ -2,7 +2,6 @@
 // as the server gets them), and one real client, the host program (Host.dll) in another process, through a mission.
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 

@@ -1,8 +1,6 @@
 // MultiplayerManager's hosting, joining and lobby: the server's handling of the lobby's RPCs in this process, and a
 // client (this process) with the host program (Host.dll) as the dedicated server in another.
-using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 

@@ -7,7 +7,7 @@ public class MenuTests
 	[Fact]
 	public void LogoFadesInAndOutThenLoadsTheMainMenu()
 	{
-		Play.Boot(System.IO.Path.GetTempFileName());
+		Play.Boot(Path.GetTempFileName());
 		GUIStyle style = Play.Get<logo>().logoStyle;
 		Engine.Run(1);
 		Assert.Contains(Engine.GuiDraws, d => d.text == "DraroRel Games");

@@ -129,9 +129,9 @@ namespace MasterServerStandIn
         string ServerList(string version)
         {
             StringBuilder list = new StringBuilder();
-            foreach (string[] s in Rows(serversFile))
-                if (s.Length >= 9 && s[4] == version && s[7] != "0")
-                    list.Append(s[1] + "," + s[8] + "," + s[2] + "," + s[3] + "," + s[5] + "," + s[6] + ",");
+            foreach (string[] row in Rows(serversFile))
+                if (row.Length >= 9 && row[4] == version && row[7] != "0")
+                    list.Append(row[1] + "," + row[8] + "," + row[2] + "," + row[3] + "," + row[5] + "," + row[6] + ",");
             return list.ToString();
         }
 
@@ -143,12 +143,12 @@ namespace MasterServerStandIn
             string[] lines = File.ReadAllLines(serversFile);
             for (int i = 0; i < lines.Length; i++)
             {
-                string[] s = lines[i].Split(',');
-                if (IsRow(lines[i]) && s.Length >= 9 && s[0].Trim() == serverId)
+                string[] row = lines[i].Split(',');
+                if (IsRow(lines[i]) && row.Length >= 9 && row[0].Trim() == serverId)
                 {
-                    s[7] = status;
-                    s[8] = players;
-                    lines[i] = string.Join(",", s);
+                    row[7] = status;
+                    row[8] = players;
+                    lines[i] = string.Join(",", row);
                     File.WriteAllLines(serversFile, lines);
                     return "1succes";
                 }
@@ -175,15 +175,15 @@ namespace MasterServerStandIn
         {
             DateTime now = DateTime.Now;
             Dictionary<string, int> totals = new Dictionary<string, int>();
-            foreach (string[] k in Rows(killsFile))
+            foreach (string[] row in Rows(killsFile))
             {
-                if (k.Length < 3 || !int.TryParse(k[1], out int kills)
-                    || !DateTime.TryParseExact(k[2], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
+                if (row.Length < 3 || !int.TryParse(row[1], out int kills)
+                    || !DateTime.TryParseExact(row[2], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
                     continue;
                 if (thisMonth && (date.Year != now.Year || date.Month != now.Month))
                     continue;
-                totals.TryGetValue(k[0], out int total);
-                totals[k[0]] = total + kills;
+                totals.TryGetValue(row[0], out int total);
+                totals[row[0]] = total + kills;
             }
             return totals.OrderByDescending(p => p.Value).ThenBy(p => p.Key, StringComparer.Ordinal).ToList();
         }

@@ -10,10 +10,10 @@ namespace UnityEngine
         private string current;
         private float startTime;
 
-        // Host side: declares a clip. A non-looping clip stops after its length.
-        public void AddClip(string name, float length, bool loop = false)
+        // Host side: declares a clip. A clip stops after its length.
+        public void AddClip(string name, float length)
         {
-            states[name] = new AnimationState { name = name, length = length, loop = loop };
+            states[name] = new AnimationState { name = name, length = length };
             if (defaultClip == null)
                 defaultClip = name;
         }
@@ -26,7 +26,7 @@ namespace UnityEngine
                 if (current != null)
                 {
                     AnimationState state = this[current];
-                    if (!state.loop && Time.time - startTime >= state.length)
+                    if (Time.time - startTime >= state.length)
                         current = null;
                 }
                 return current;
@@ -85,7 +85,7 @@ namespace UnityEngine
         {
             states = new Dictionary<string, AnimationState>();
             foreach (var pair in ((Animation)original).states)
-                states[pair.Key] = new AnimationState { name = pair.Value.name, length = pair.Value.length, loop = pair.Value.loop };
+                states[pair.Key] = new AnimationState { name = pair.Value.name, length = pair.Value.length };
         }
     }
 
@@ -93,6 +93,5 @@ namespace UnityEngine
     {
         public string name;
         public float length;
-        public bool loop;
     }
 }

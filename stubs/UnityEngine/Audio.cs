@@ -12,9 +12,6 @@ namespace UnityEngine
         public float pitch = 1f;
         public float spatialBlend;
 
-        // The last clip given to PlayOneShot, for the host.
-        public AudioClip lastOneShot;
-
         // From Play until Stop (clips are not timed).
         public bool isPlaying { get; private set; }
 
@@ -41,7 +38,6 @@ namespace UnityEngine
         {
             if (!isActiveAndEnabled || clip is null)
                 return;
-            lastOneShot = clip;
             Engine.Write("sound: " + clip.name);
         }
     }

@@ -73,8 +73,6 @@ namespace UnityEngine
         public int width { get; set; }
         public int height { get; set; }
 
-        public Texture() { }
-
         public Texture(int width, int height)
         {
             this.width = width;

@@ -30,7 +30,7 @@ namespace UnityEngine
         Escape = 27,
     }
 
-    // Engine.SetScreen(width, height) changes the size; 800 x 480 by default.
+    // 800 x 480.
     public static class Screen
     {
         public static int width => Engine.screenWidth;

@@ -160,12 +160,6 @@ namespace UnityEngine
             pressedKeys.Add(key);
         }
 
-        public static void SetScreen(int width, int height)
-        {
-            screenWidth = width;
-            screenHeight = height;
-        }
-
         // Calls the message on every active, enabled script (the network's messages use it).
         public static void Broadcast(string message, params object[] args)
         {

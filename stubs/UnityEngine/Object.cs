@@ -291,8 +291,6 @@ namespace UnityEngine
 
         internal Transform Root => parentTransform is null ? this : parentTransform.Root;
 
-        public IReadOnlyList<Transform> children => childList;
-
         public Vector3 position
         {
             get { return parentTransform is null ? localPosition : parentTransform.position + parentTransform.rotation * localPosition; }

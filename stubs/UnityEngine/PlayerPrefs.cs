@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        private static string filePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UnityEngine.prefs");
+        private static string filePath = Path.Combine(Path.GetTempPath(), "UnityEngine.prefs");
         private static Dictionary<string, KeyValuePair<char, string>> values;   // key -> (type i/f/s, text)
 
         // The file the settings live in; setting it reloads from the new file.
@@ -20,12 +20,6 @@ namespace UnityEngine
                 filePath = value;
                 values = null;
             }
-        }
-
-        // Forgets what was read, so the next call reads the file again (after another process wrote it).
-        public static void Reload()
-        {
-            values = null;
         }
 
         public static int GetInt(string key, int defaultValue = 0)
@@ -58,23 +52,12 @@ namespace UnityEngine
             Set(key, 's', value ?? "");
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             var text = new StringBuilder();
             foreach (var pair in Values)
                 text.Append(pair.Value.Key).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(pair.Value.Value)).Append('\n');
-            string dir = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filePath));
+            string dir = Path.GetDirectoryName(Path.GetFullPath(filePath));
             Directory.CreateDirectory(dir);
             string temp = filePath + ".tmp";
             File.WriteAllText(temp, text.ToString());

@@ -75,11 +75,6 @@ namespace UnityEngine.Events
             return copy;
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         // The listeners added in play; the scene's wiring stays.
         public void RemoveAllListeners()
         {
