@@ -211,7 +211,7 @@ public class CityRobberyRobber : MonoBehaviour {
 					timeLimit = 120f;
 					jStolen = 0;
 					
-					stealButtonId = Instantiate(stealButton, jewelry[jStolen].transform.GetComponent<Renderer>().bounds.center, Quaternion.identity) as GameObject;
+					stealButtonId = Instantiate(stealButton, jewelry[jStolen].transform.GetComponent<Renderer>().bounds.center, Quaternion.identity);
 					stealButtonId.transform.position = new Vector3(stealButtonId.transform.position.x, 2.441185f, stealButtonId.transform.position.z);
 					stealButtonId.GetComponent<JewelryPrompt>().theButton.onClick.AddListener(() => {StealJewelry();});
 					
@@ -462,7 +462,7 @@ public class CityRobberyRobber : MonoBehaviour {
 		jStolen ++;
 		
 		if(jStolen < 20) {
-			stealButtonId = Instantiate(stealButton, jewelry[jStolen].transform.GetComponent<Renderer>().bounds.center, Quaternion.identity) as GameObject;
+			stealButtonId = Instantiate(stealButton, jewelry[jStolen].transform.GetComponent<Renderer>().bounds.center, Quaternion.identity);
 			
 			float sty = 2.44f;
 			if(jStolen >= 12) {	
