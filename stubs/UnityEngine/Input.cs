@@ -30,10 +30,9 @@ namespace UnityEngine
         Escape = 27,
     }
 
-    // 800 x 480.
     public static class Screen
     {
-        public static int width => Engine.screenWidth;
-        public static int height => Engine.screenHeight;
+        public static int width => 800;
+        public static int height => 480;
     }
 }

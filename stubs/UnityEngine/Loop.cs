@@ -25,8 +25,6 @@ namespace UnityEngine
         private static List<string> pendingTaps = new List<string>();
         private static List<string> tapsThisFrame = new List<string>();
         internal static List<GuiDraw> guiBuilding;  // the OnGUI draws of the frame under way
-        internal static int screenWidth = 800;
-        internal static int screenHeight = 480;
 
         // Set by Application.Quit.
         public static bool quit;
